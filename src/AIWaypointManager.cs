@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class AIWaypointManager : MonoBehaviour
+{
+	void Start () 
+	{
+	
+	}
+	
+	void Update ()
+	{
+	
+	}
+}
