@@ -1,0 +1,86 @@
+// Stand-in for UnityEngine's Bounds (Unity is not in this build): an axis-aligned box by centre and extents.
+using System;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Axis-aligned box; Contains counts the faces as inside.
+    /// </summary>
+    public struct Bounds : IEquatable<Bounds>
+    {
+        Vector3 m_Center;
+        Vector3 m_Extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            m_Center = center;
+            m_Extents = size * 0.5f;
+        }
+
+        public Vector3 center
+        {
+            get { return m_Center; }
+            set { m_Center = value; }
+        }
+
+        public Vector3 extents
+        {
+            get { return m_Extents; }
+            set { m_Extents = value; }
+        }
+
+        public Vector3 size
+        {
+            get { return m_Extents * 2f; }
+            set { m_Extents = value * 0.5f; }
+        }
+
+        public Vector3 min
+        {
+            get { return m_Center - m_Extents; }
+        }
+
+        public Vector3 max
+        {
+            get { return m_Center + m_Extents; }
+        }
+
+        public bool Contains(Vector3 point)
+        {
+            Vector3 lo = min;
+            Vector3 hi = max;
+            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+        }
+
+        /// <summary>Grows the box to take in the point.</summary>
+        public void Encapsulate(Vector3 point)
+        {
+            Vector3 lo = min;
+            Vector3 hi = max;
+            lo = new Vector3(Math.Min(lo.x, point.x), Math.Min(lo.y, point.y), Math.Min(lo.z, point.z));
+            hi = new Vector3(Math.Max(hi.x, point.x), Math.Max(hi.y, point.y), Math.Max(hi.z, point.z));
+            m_Extents = (hi - lo) * 0.5f;
+            m_Center = lo + m_Extents;
+        }
+
+        public bool Equals(Bounds other)
+        {
+            return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Bounds && Equals((Bounds)other);
+        }
+
+        public override int GetHashCode()
+        {
+            return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
+        }
+
+        public override string ToString()
+        {
+            return "Center: " + m_Center + ", Extents: " + m_Extents;
+        }
+    }
+}

@@ -1,0 +1,77 @@
+// Stand-in for UnityEngine's Rect (Unity is not in this build): position and size as in Unity.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// A 2D rectangle by its corner (x, y) and its width and height.
+    /// </summary>
+    public struct Rect : IEquatable<Rect>
+    {
+        float m_XMin;
+        float m_YMin;
+        float m_Width;
+        float m_Height;
+
+        public Rect(float x, float y, float width, float height)
+        {
+            m_XMin = x;
+            m_YMin = y;
+            m_Width = width;
+            m_Height = height;
+        }
+
+        public Rect(Vector2 position, Vector2 size)
+        {
+            m_XMin = position.x;
+            m_YMin = position.y;
+            m_Width = size.x;
+            m_Height = size.y;
+        }
+
+        public float x
+        {
+            get { return m_XMin; }
+            set { m_XMin = value; }
+        }
+
+        public float y
+        {
+            get { return m_YMin; }
+            set { m_YMin = value; }
+        }
+
+        public float width
+        {
+            get { return m_Width; }
+            set { m_Width = value; }
+        }
+
+        public float height
+        {
+            get { return m_Height; }
+            set { m_Height = value; }
+        }
+
+        public bool Equals(Rect other)
+        {
+            return m_XMin.Equals(other.m_XMin) && m_YMin.Equals(other.m_YMin) && m_Width.Equals(other.m_Width) && m_Height.Equals(other.m_Height);
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Rect && Equals((Rect)other);
+        }
+
+        public override int GetHashCode()
+        {
+            return m_XMin.GetHashCode() ^ (m_Width.GetHashCode() << 2) ^ (m_YMin.GetHashCode() >> 2) ^ (m_Height.GetHashCode() >> 1);
+        }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+        }
+    }
+}

@@ -1,0 +1,66 @@
+// Stand-in for UnityEngine's Vector4 (Unity is not in this build): fields, zero and Unity's approximate ==.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// 4D vector with mutable x/y/z/w (texture ranges, matrix rows); == is approximate as in Unity.
+    /// </summary>
+    public struct Vector4 : IEquatable<Vector4>
+    {
+        public const float kEpsilon = 0.00001f;
+
+        public float x;
+        public float y;
+        public float z;
+        public float w;
+
+        public Vector4(float x, float y, float z, float w)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+            this.w = w;
+        }
+
+        public static Vector4 zero
+        {
+            get { return new Vector4(0f, 0f, 0f, 0f); }
+        }
+
+        public static bool operator ==(Vector4 lhs, Vector4 rhs)
+        {
+            float dx = lhs.x - rhs.x;
+            float dy = lhs.y - rhs.y;
+            float dz = lhs.z - rhs.z;
+            float dw = lhs.w - rhs.w;
+            return dx * dx + dy * dy + dz * dz + dw * dw < kEpsilon * kEpsilon;
+        }
+
+        public static bool operator !=(Vector4 lhs, Vector4 rhs)
+        {
+            return !(lhs == rhs);
+        }
+
+        public bool Equals(Vector4 other)
+        {
+            return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Vector4 && Equals((Vector4)other);
+        }
+
+        public override int GetHashCode()
+        {
+            return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
+        }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
+        }
+    }
+}
