@@ -391,7 +391,7 @@ public class CameraController : MonoBehaviour {
 		return new Vector2( rtXRatio*Screen.width, rtYRatio*Screen.height );
 	}
 
-	public void SetOpenMenuArea(float left, float right, bool restrictCamera)
+	public void SetOpenMenuArea(float left, float right, bool restrictCamera = true)
 	{
 		m_RestrictInputForOpenMenu = restrictCamera;
 		m_OpenMenuBoundsL = left;

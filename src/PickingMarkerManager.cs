@@ -78,7 +78,7 @@ public class PickingMarkerManager : Jet.Singleton<PickingMarkerManager>
                 if (psi == null)
                 {
                     psi = new PickingSquareInstance();
-                    psi.m_GameObject = Instantiate(m_MarkerPrefab);
+                    psi.m_GameObject = Object.Instantiate(m_MarkerPrefab);
                     psi.m_Renderer = psi.m_GameObject.GetComponent<Renderer>();
                     psi.m_Transform = psi.m_GameObject.transform;
                 }

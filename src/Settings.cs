@@ -337,7 +337,7 @@ public class Settings : MenuScreen
         // Seasons are listed in ascending order; the copy keeps the profile's own list unsorted.
         seasonHistories.Sort((a, b) => a.m_Season.CompareTo(b.m_Season));
 
-        Jet.LevelData levelData = Game.Instance().GetCurrentLevelData();
+        LevelDatabase.LevelDatabaseDatabaseRow levelData = Game.Instance().GetCurrentLevelData();
 
         // Three stars per day is the ceiling each row is measured against; a 10-day level gives
         // 30.

@@ -73,7 +73,7 @@ public class TutorialStateBase
 	/// <summary>
 	/// The base step handles no key and returns false.
 	/// </summary>
-	public virtual bool TriggerTutorial(string key, UnityAction action, params object[] args) {
+	public virtual bool TriggerTutorial(string key, UnityAction action = null, params object[] args) {
 		return false;
 	}
 }

@@ -87,7 +87,7 @@ public class TutorialStateHints : TutorialStateBase
 	/// Returns true only when the rails tutorial is complete and this hint's bit is unset; the
 	/// caller then switches to this state, and the action runs after the popup.
 	/// </summary>
-	public override bool TriggerTutorial(string key, UnityAction action, params object[] args)
+	public override bool TriggerTutorial(string key, UnityAction action = null, params object[] args)
 	{
 		TutorialStateRails tutorialStateRails = TutorialStateMachine.Instance().GetState(typeof(TutorialStateRails)) as TutorialStateRails;
 		TutorialStateBase state = TutorialStateMachine.Instance().GetState();

@@ -158,7 +158,7 @@ public class TutorialStateMachine : MonoBehaviour
 		return dictionary;
 	}
 
-	public void TriggerTutorial(string key, UnityAction action, params object[] args)
+	public void TriggerTutorial(string key, UnityAction action = null, params object[] args)
 	{
 		bool flag = false;
 		foreach (KeyValuePair<Type, TutorialStateBase> state in states)

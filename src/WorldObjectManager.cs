@@ -679,7 +679,7 @@ public class WorldObjectManager : Jet.Singleton<WorldObjectManager>
             //collect camp fires
             if ((currentBuilding.GetType() == typeof(CraftBuilding)) || (currentBuilding.GetType() == typeof(CampFire)) || (currentBuilding.GetType() == typeof(Decoration)))
             {
-                if (currentBuilding.GetBuildState() == Building.BuildState.ePlanted)
+                if (currentBuilding.GetBuildState() == Building.BuildState.eBuildState_NotPlaced)
                 {
                     continue;
                 }

@@ -111,7 +111,7 @@ namespace Jet
         /// Adding the same path and title again replaces the earlier entry instead of duplicating
         /// it. Only the first match is removed.
         /// </summary>
-        public DebugMenuEntry AddDebugMenuItem(string path, string title, DebugMenuCallback callback)
+        public DebugMenuEntry AddDebugMenuItem(string path, string title, DebugMenuCallback callback = null)
         {
             DebugMenuEntry entry = new DebugMenuEntry();
             entry.Path = path;
