@@ -34,6 +34,8 @@ namespace Player
         {
             GameObject appRoot = new GameObject("AppRoot");
             appRoot.AddComponent<Engine>();
+
+            new GameObject("AudioManager").AddComponent<AudioManager>();
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Jet;
 using Newtonsoft.Json.Linq;
+using Debug = Jet.Debug;
 
 public class AICharacter : MonoBehaviour
 {

@@ -10,7 +10,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
-using SVGImporter;
 
 public class BuildMenu : MenuScreen
 {

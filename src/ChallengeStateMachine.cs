@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
+using Debug = Jet.Debug;
 
 public enum ChallengeState
 {

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Jet;
+using Debug = Jet.Debug;
 
 /// <summary>
 /// Drives startup as a one-step-per-frame state machine, then queues scene changes and shows the

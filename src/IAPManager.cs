@@ -7,6 +7,7 @@ using UnityEngine.Purchasing.Extension;
 using UnityEngine.Purchasing.Security;
 using Jet;
 using SyraDex;
+using Debug = Jet.Debug;
 
 /// <summary>
 /// Wraps Unity IAP: registers products from IAPDatabase, starts purchases, checks receipts and

@@ -7,7 +7,6 @@ using Newtonsoft.Json.Linq;
 using Jet;
 using SyraDex;
 using UnityEngine.UI;
-using Extensions;
 
 public class IAPMenu : MenuScreen
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Rendering;
 using Jet;
+using Debug = Jet.Debug;
 
 /// <summary>
 /// LOD Manager detects the device's graphics capability and memory, and offers debug menu

@@ -1,7 +1,6 @@
 #pragma warning disable 0649
 
 using Jet;
-using Jet.Math;
 using Jet.Menus;
 using SyraDex;
 using Newtonsoft.Json;

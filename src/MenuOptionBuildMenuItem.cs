@@ -7,7 +7,6 @@ using Newtonsoft.Json.Linq;
 using Jet;
 using SyraDex;
 using Jet.Menus;
-using Jet.System;
 
 /// <summary>
 /// One tile of the build menu, showing a building's picture, name, description and up to two

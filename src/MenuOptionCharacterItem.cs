@@ -4,7 +4,6 @@ using UnityEngine;
 
 using Jet;
 using SyraDex;
-using Jet.Utilities;
 using Jet.Menus;
 
 /// <summary>

@@ -5,7 +5,6 @@ using UnityEngine;
 using Newtonsoft.Json.Linq;
 
 using Jet;
-using Jet.Utilities;
 using SyraDex;
 
 /// <summary>

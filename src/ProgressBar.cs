@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Jet;
 using SyraDex;
-using Jet.Utilities;
 
 /// <summary>
 /// Timer bar drawn over a building in world space; it fades in when created and fades out before

@@ -7,6 +7,7 @@ using TMPro;
 using SyraDex;
 using DG.Tweening;
 using Jet;
+using Debug = Jet.Debug;
 
 public class QuestAttemptPanel : MenuScreen
 {

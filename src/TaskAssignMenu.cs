@@ -5,9 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.Events;
-using UnityEngine.Assertions;
 using SyraDex;
-using SVGGameLib;
 
 /// <summary>
 /// Screen for choosing which people to put on a task; one Assign* call sets the mode and data, then

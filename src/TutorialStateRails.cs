@@ -3,6 +3,7 @@ using Jet;
 using SyraDex;
 using UnityEngine;
 using UnityEngine.Events;
+using Debug = Jet.Debug;
 
 /// <summary>
 /// Linear first-play tutorial driven by RailsSequence. Each step is entered once through

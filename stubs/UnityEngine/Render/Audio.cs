@@ -2,16 +2,19 @@
 namespace UnityEngine
 {
     /// <summary>
-    /// Plays a clip (here: silently). isPlaying is set by Play and cleared by Stop; volume is
-    /// clamped to [0,1] as in Unity.
+    /// Plays a clip (here: silently). isPlaying is set by Play and cleared by Stop, or for a
+    /// clip that does not loop once its length has passed; volume is clamped to [0,1] as in
+    /// Unity.
     /// </summary>
     public sealed class AudioSource : Behaviour
     {
         float m_Volume = 1f;
         bool m_IsPlaying;
+        float m_PlayTime;
 
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
+        public bool mute { get; set; }
 
         public float volume
         {
@@ -19,14 +22,18 @@ namespace UnityEngine
             set { m_Volume = Mathf.Clamp01(value); }
         }
 
+        /// <summary>
+        /// The blank clips have no length, so a one-shot plays until the clock next steps.
+        /// </summary>
         public bool isPlaying
         {
-            get { return m_IsPlaying; }
+            get { return m_IsPlaying && clip != null && (loop || Time.time <= m_PlayTime + clip.length); }
         }
 
         public void Play()
         {
             m_IsPlaying = true;
+            m_PlayTime = Time.time;
         }
 
         public void Stop()
@@ -42,6 +49,11 @@ namespace UnityEngine
     {
         internal AudioClip()
         {
+        }
+
+        public float length
+        {
+            get { return 0f; }
         }
     }
 
