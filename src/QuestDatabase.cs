@@ -29,7 +29,7 @@ public class QuestData : TaskData
 
     public string GetLocalisedTitle()
     {
-        string val = SVG.DictionaryManager.GetPhraseFromDefultDictionary(m_Title);
+        string val = SyraDex.DictionaryManager.GetPhraseFromDefultDictionary(m_Title);
         if (string.IsNullOrEmpty(val))
         {
             return m_Title;
@@ -40,7 +40,7 @@ public class QuestData : TaskData
 
     public string GetLocalisedDescription()
     {
-        string val = SVG.DictionaryManager.GetPhraseFromDefultDictionary(m_Description);
+        string val = SyraDex.DictionaryManager.GetPhraseFromDefultDictionary(m_Description);
         if (string.IsNullOrEmpty(val))
         {
             return m_Description;

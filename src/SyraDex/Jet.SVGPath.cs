@@ -114,7 +114,7 @@ namespace SyraDex
 
         public void SetTextureFromPath(string path)
         {
-            Texture2D texture = PlatformUtils.LoadTexture(EngineConfig.ASSET_MANAGER_ROOT + path, true);
+            Texture2D texture = PlatformUtils.LoadTexture(Jet.EngineConfig.ASSET_MANAGER_ROOT + path, true);
             if(texture != null)
             {
                 SetTexture(texture, "Custom/SpriteShader");

@@ -142,7 +142,7 @@ namespace SyraDex
 
 		public void SetTextureFromPath(string path)
 		{
-			Texture2D imageTexture = PlatformUtils.LoadTexture(EngineConfig.ASSET_MANAGER_ROOT+path, true);
+			Texture2D imageTexture = PlatformUtils.LoadTexture(Jet.EngineConfig.ASSET_MANAGER_ROOT+path, true);
 			if(imageTexture != null)
 			{
 				SetTexture(imageTexture,"Custom/SpriteShader");
