@@ -36,6 +36,9 @@ namespace Player
             appRoot.AddComponent<Engine>();
 
             new GameObject("AudioManager").AddComponent<AudioManager>();
+            // Before MenuRoot, so the input-consumed flag is cleared before the menus run.
+            new GameObject("InputManager").AddComponent<InputManager>();
+            new GameObject("MenuRoot").AddComponent<MenuRoot>();
         }
     }
 }
