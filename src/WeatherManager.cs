@@ -40,7 +40,7 @@ private WeatherManager()
     {
         // Preset names are resolved under Resources/WeatherPresets. The name is recorded only
         // after the load returns without throwing.
-        LoadConfig("WeatherPresets/"+configName);
+        LoadConfig("WeatherPresets/"+configName, false);
         m_LastLoadedConfig = configName;
     }
 
