@@ -23,6 +23,8 @@ namespace Player
         {
             Host.RegisterScene("Init", BuildInit);
             Host.RegisterScene("main", BuildMain);
+            IslandScenes.Register();
+            WorldPrefabs.Register();
         }
 
         static void BuildInit()
