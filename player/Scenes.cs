@@ -22,7 +22,8 @@ namespace Player
         public static void Register()
         {
             Host.RegisterScene("Init", BuildInit);
-            Host.RegisterScene("main", BuildMain);
+            Host.RegisterScene("main", MainScene.Build);
+            MenuScenes.Register();
             IslandScenes.Register();
             WorldPrefabs.Register();
         }
@@ -30,17 +31,6 @@ namespace Player
         static void BuildInit()
         {
             new GameObject("Init").AddComponent<Init>();
-        }
-
-        static void BuildMain()
-        {
-            GameObject appRoot = new GameObject("AppRoot");
-            appRoot.AddComponent<Engine>();
-
-            new GameObject("AudioManager").AddComponent<AudioManager>();
-            // Before MenuRoot, so the input-consumed flag is cleared before the menus run.
-            new GameObject("InputManager").AddComponent<InputManager>();
-            new GameObject("MenuRoot").AddComponent<MenuRoot>();
         }
     }
 }

@@ -187,8 +187,13 @@ namespace StandIn
             {
                 return map.TryGetValue(value, out mapped) ? mapped : value;
             }
+            Delegate call = value as Delegate;
+            if (call != null)
+            {
+                return RemapDelegate(call, map);
+            }
             Type type = value.GetType();
-            if (type.IsPrimitive || type.IsEnum || value is string || value is Delegate)
+            if (type.IsPrimitive || type.IsEnum || value is string)
             {
                 return value;
             }
@@ -233,6 +238,28 @@ namespace StandIn
                 return copy;
             }
             return value;
+        }
+
+        /// <summary>
+        /// A listener on a component of the cloned hierarchy (a Button's onClick wired in a prefab)
+        /// calls that component's clone, as Unity's persistent listeners do; others stay as they are.
+        /// </summary>
+        static Delegate RemapDelegate(Delegate value, Dictionary<object, object> map)
+        {
+            Delegate result = null;
+            foreach (Delegate call in value.GetInvocationList())
+            {
+                object target;
+                if (call.Target != null && map.TryGetValue(call.Target, out target))
+                {
+                    result = Delegate.Combine(result, Delegate.CreateDelegate(call.GetType(), target, call.Method));
+                }
+                else
+                {
+                    result = Delegate.Combine(result, call);
+                }
+            }
+            return result;
         }
     }
 }

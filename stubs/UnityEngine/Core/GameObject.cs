@@ -199,13 +199,9 @@ namespace UnityEngine
             return default(T);
         }
 
-        /// <summary>Depth first from this object; only active GameObjects are searched.</summary>
+        /// <summary>Depth first from this object, which is always searched, as in Unity; of its children only active ones are.</summary>
         public T GetComponentInChildren<T>()
         {
-            if (!activeInHierarchy)
-            {
-                return default(T);
-            }
             T found = GetComponent<T>();
             if (found != null)
             {
@@ -213,6 +209,10 @@ namespace UnityEngine
             }
             foreach (Transform child in m_Transform.m_Children)
             {
+                if (!child.m_GameObject.activeInHierarchy)
+                {
+                    continue;
+                }
                 found = child.m_GameObject.GetComponentInChildren<T>();
                 if (found != null)
                 {

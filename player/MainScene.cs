@@ -1,0 +1,156 @@
+using System.Collections.Generic;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    /// <summary>
+    /// Scene "main", built from code: the objects the start chain and the jobs look up in it and
+    /// never create (AppRoot with Game and SceneManager, the uGUI menu system and canvas, the
+    /// loading screen, the bundle loader, ...). It holds no root named "SceneRoot": Game takes one
+    /// for a level scene loaded too early.
+    /// </summary>
+    public static class MainScene
+    {
+        public static void Build()
+        {
+            // SceneManager shows the child camera between scenes; Game gets its SceneManager from
+            // its own GameObject.
+            GameObject appRoot = new GameObject("AppRoot");
+            appRoot.AddComponent<Engine>();
+            appRoot.AddComponent<Game>();
+            appRoot.AddComponent<SceneManager>();
+            GameObject camera = new GameObject("Main Camera");
+            camera.transform.SetParent(appRoot.transform, false);
+            camera.AddComponent<Camera>();
+
+            // The core services (AudioManager, EventManager, GameDebug, InputManager) and MenuRoot.
+            new GameObject("AudioManager").AddComponent<AudioManager>();
+            // Before MenuRoot, so the input-consumed flag is cleared before the menus run.
+            new GameObject("InputManager").AddComponent<InputManager>();
+            new GameObject("MenuRoot").AddComponent<MenuRoot>();
+
+            GameObject canvas = MenuScenes.UI("Canvas", null);
+            GameObject menus = MenuScenes.UI("Menus", canvas);
+            GameWallet wallet = BuildWallet(canvas);
+            BuildParticleRewards(canvas, wallet.gameObject);
+            BuildCharacterMenu(canvas);
+            BuildLetterbox(canvas);
+            BuildItemSelect(canvas);
+            BuildLoadingScreen(canvas);
+
+            MenuSystem menuSystem = new GameObject("MenuSystem").AddComponent<MenuSystem>();
+            menuSystem.menuScenes = new List<string>(MenuScenes.Names);
+            menuSystem.canvasRoot = menus;
+            menuSystem.menuEntries = new List<MenuScreen>();
+
+            // Bundles come from this machine's streaming assets, never from the address in the code.
+            BundleLoader bundleLoader = new GameObject("BundleLoader").AddComponent<BundleLoader>();
+            bundleLoader.url = "file://" + Application.streamingAssetsPath + "/";
+
+            AdRewards adRewards = new GameObject("AdRewards").AddComponent<AdRewards>();
+            adRewards.button = new GameObject("AdButton");
+            adRewards.button.transform.SetParent(adRewards.transform, false);
+            adRewards.button.SetActive(false);
+
+            new GameObject("TODManager").AddComponent<TODManager>();
+            new GameObject("LocalNotification").AddComponent<LocalNotification>();
+            new GameObject("DebugTools").AddComponent<DebugTools>();
+        }
+
+        /// <summary>
+        /// The wallet, tagged "GameWallet" (screens find it by tag and switch it off and on); its
+        /// DOTweenAnimation is the jiggle ParticleRewardController plays.
+        /// </summary>
+        static GameWallet BuildWallet(GameObject canvas)
+        {
+            GameObject obj = MenuScenes.UI("GameWallet", canvas);
+            obj.tag = "GameWallet";
+            obj.AddComponent<DOTweenAnimation>();
+            GameWallet wallet = obj.AddComponent<GameWallet>();
+            GameObject coins = MenuScenes.Button("IAPButton", obj, wallet.OpenIAP);
+            wallet.energyLabel = MenuScenes.Label("Energy", coins);
+            wallet.premiumLabel = MenuScenes.Label("Premium", coins);
+            GameObject day = MenuScenes.Button("DayButton", obj, wallet.DaySelect);
+            wallet.dayWord = MenuScenes.Label("DayWord", day);
+            wallet.dayLabel = MenuScenes.Label("Day", day);
+            wallet.timeLabel = MenuScenes.Label("Time", day);
+            return wallet;
+        }
+
+        static void BuildParticleRewards(GameObject canvas, GameObject wallet)
+        {
+            GameObject obj = MenuScenes.UI("ParticleRewards", canvas);
+            ParticleRewardController rewards = obj.AddComponent<ParticleRewardController>();
+            rewards.mettleEmitter = MenuScenes.Add<ParticleSystem>("MettleEmitter", obj);
+            rewards.energyEmitter = MenuScenes.Add<ParticleSystem>("EnergyEmitter", obj);
+            rewards.ChallangesComplete = MenuScenes.Add<ParticleSystem>("ChallengesComplete", obj);
+            rewards.ChallangesComplete.gameObject.SetActive(false);
+            rewards.boom = MenuScenes.Add<ParticleSystem>("Boom", obj);
+            rewards.boom.gameObject.SetActive(false);
+            rewards.wallet = wallet;
+        }
+
+        static void BuildCharacterMenu(GameObject canvas)
+        {
+            GameObject obj = MenuScenes.UI("CharacterMenu", canvas);
+            obj.AddComponent<CanvasGroup>();
+            CharacterMenu menu = obj.AddComponent<CharacterMenu>();
+            menu.contentAnchor = MenuScenes.UI("Content", obj);
+            GameObject content = menu.contentAnchor;
+            menu.icon = MenuScenes.Picture("Portrait", content);
+            menu.nameLabel = MenuScenes.Label("Name", content);
+            menu.nameInput = MenuScenes.Add<InputField>("NameInput", content);
+            menu.nameInput.gameObject.SetActive(false);
+            MenuScenes.Button("EditButton", content, menu.EditButtonPressed);
+            MenuScenes.Button("PreviousButton", content, menu.Previous);
+            MenuScenes.Button("NextButton", content, menu.Next);
+            MenuScenes.Button("CloseButton", content, menu.Hide);
+            menu.skillBars = MenuScenes.SkillBars(content);
+            menu.moraleBar = MenuScenes.Morale("Morale", content);
+
+            // The quick button shown when a villager is tapped.
+            menu.characterButton = MenuScenes.Button("CharacterButton", obj, menu.Show);
+            menu.buttonIcon = MenuScenes.Picture("Portrait", menu.characterButton);
+            menu.buttonName = MenuScenes.Label("Name", menu.characterButton);
+        }
+
+        /// <summary>
+        /// The bars' tweens are the DOTweenAnimations of the Letterbox's children.
+        /// </summary>
+        static void BuildLetterbox(GameObject canvas)
+        {
+            GameObject obj = MenuScenes.UI("Letterbox", canvas);
+            obj.AddComponent<Letterbox>();
+            MenuScenes.Add<DOTweenAnimation>("Top", obj);
+            MenuScenes.Add<DOTweenAnimation>("Bottom", obj);
+        }
+
+        /// <summary>
+        /// The drag ghost of the build menu, tagged "ItemSelect", hidden until a drag.
+        /// </summary>
+        static void BuildItemSelect(GameObject canvas)
+        {
+            Image ghost = MenuScenes.Picture("ItemSelect", canvas);
+            ghost.gameObject.tag = "ItemSelect";
+            ghost.enabled = false;
+        }
+
+        /// <summary>
+        /// Starts fully shown (its CanvasGroup at alpha 1); the logo and legal text show once loaded.
+        /// </summary>
+        static void BuildLoadingScreen(GameObject canvas)
+        {
+            GameObject obj = MenuScenes.UI("LoadingScreen", canvas);
+            LoadingScreen loading = obj.AddComponent<LoadingScreen>();
+            loading.canvasGroup = obj.AddComponent<CanvasGroup>();
+            loading.canvasGroup.alpha = 1.0f;
+            loading.spinner = MenuScenes.UI("Spinner", obj);
+            loading.logo = MenuScenes.Picture("Logo", obj);
+            loading.logo.gameObject.SetActive(false);
+            loading.legalText = MenuScenes.Label("LegalText", obj);
+            loading.legalText.gameObject.SetActive(false);
+        }
+    }
+}
