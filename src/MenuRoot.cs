@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Loader;
 using System.Xml;
 using UnityEngine;
 using Jet.Menus;
@@ -280,11 +281,11 @@ public class MenuRoot : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A class by its full name, from any loaded assembly.
+	/// A class by its full name, from any assembly loaded beside the game's.
 	/// </summary>
 	static Type FindType(string name)
 	{
-		foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+		foreach (Assembly assembly in AssemblyLoadContext.GetLoadContext(typeof(MenuRoot).Assembly).Assemblies)
 		{
 			Type type = assembly.GetType(name);
 			if (type != null)

@@ -181,7 +181,7 @@ public class TaskAssignMenu : MenuScreen
 		SortPeople();
 		RefreshSlots();
 
-		scrollPanel.Reset();
+		scrollPanel.Reset(false);
 		SetupPeople();
 
 		requiredBuilding.gameObject.SetActive(false);

@@ -36,6 +36,58 @@ public abstract class GameStart : IDisposable
     }
 
     /// <summary>
+    /// Starts the player and runs frames until Game is Idle on the challenge island and the
+    /// challenge has left its Start state, as a player's first minutes on the island.
+    /// </summary>
+    protected SceneControllerChallengeIsland StartIsland()
+    {
+        Player.Scenes.Start();
+        RunUntil(() => GameState() == "eIdle" && ChallengeNow() == ChallengeState.Normal, 2000);
+        return Island();
+    }
+
+    protected static SceneControllerChallengeIsland Island()
+    {
+        return SceneManager.Instance().GetCurrentSceneController() as SceneControllerChallengeIsland;
+    }
+
+    /// <summary>
+    /// The state of the challenge's state machine on the island's SceneRoot (Invalid before there
+    /// is one).
+    /// </summary>
+    protected static ChallengeState ChallengeNow()
+    {
+        UnityEngine.GameObject root = SceneManager.Instance() == null ? null : UnityEngine.GameObject.Find(SceneManager.Instance().GetSubSceneRootName());
+        ChallengeStateMachine machine = root == null ? null : root.GetComponent<ChallengeStateMachine>();
+        return machine == null ? ChallengeState.Invalid : machine.GetCurrentState();
+    }
+
+    /// <summary>
+    /// Game's startup state, read from the game as it runs.
+    /// </summary>
+    protected static string GameState()
+    {
+        if (Game.Instance() == null)
+        {
+            return string.Empty;
+        }
+        return typeof(Game).GetField("m_GameState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.Instance()).ToString();
+    }
+
+    /// <summary>
+    /// Runs frames until the condition holds; fails the test if it does not within the limit.
+    /// </summary>
+    protected static void RunUntil(Func<bool> condition, int maxFrames)
+    {
+        for (int frame = 0; frame < maxFrames && !condition(); ++frame)
+        {
+            Host.Step();
+        }
+        Assert.Empty(Host.Exceptions);
+        Assert.True(condition(), "not reached in " + maxFrames + " frames");
+    }
+
+    /// <summary>
     /// Runs one of this class's methods as a new run of the program would: the game, the engine and
     /// the player are loaded afresh, so no static left by an earlier start is seen. The save folder
     /// is this test's, so a second run finds what the first one saved.
