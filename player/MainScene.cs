@@ -55,7 +55,11 @@ namespace Player
             adRewards.button.SetActive(false);
 
             new GameObject("TODManager").AddComponent<TODManager>();
-            new GameObject("LocalNotification").AddComponent<LocalNotification>();
+            // One reminder a day after the game is put away.
+            NotificationData reminder = new NotificationData();
+            reminder.message = "NotificationReminder";
+            reminder.delayHours = 24;
+            new GameObject("LocalNotification").AddComponent<LocalNotification>().notifications.Add(reminder);
             new GameObject("DebugTools").AddComponent<DebugTools>();
         }
 

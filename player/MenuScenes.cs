@@ -501,12 +501,12 @@ namespace Player
 
             settings.mainOptions = UI("MainOptions", settings.contentAnchor);
             settings.mainOptions.AddComponent<CanvasGroup>();
-            // ToggleButton shows the state; the Toggle beside it sends the presses.
+            // A press flips the ToggleButton, which sends its new state.
             settings.soundToggle = Add<ToggleButton>("SoundToggle", settings.mainOptions);
-            settings.soundToggle.gameObject.AddComponent<Toggle>().onValueChanged.AddListener(settings.SoundChanged);
+            settings.soundToggle.onValueChanged.AddListener(settings.SoundChanged);
             settings.soundLabel = Label("Label", settings.soundToggle.gameObject);
             settings.notifyToggle = Add<ToggleButton>("NotifyToggle", settings.mainOptions);
-            settings.notifyToggle.gameObject.AddComponent<Toggle>().onValueChanged.AddListener(settings.NotifyChanged);
+            settings.notifyToggle.onValueChanged.AddListener(settings.NotifyChanged);
             settings.notifyLabel = Label("Label", settings.notifyToggle.gameObject);
             settings.flagButton = Button("LanguageButton", settings.mainOptions, settings.FlagsClick);
             settings.languageLabel = Label("Label", settings.flagButton);

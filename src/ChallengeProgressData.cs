@@ -302,7 +302,7 @@ public class ChallengeProgressData
 
 	public int GetTotalDays()
 	{
-		return Game.Instance().GetCurrentLevelData().m_NumDays;
+		return LevelDatabase.Instance().GetLevelData(m_LevelID).m_NumDays;
 	}
 	public int GetSecondsElapsed()
 	{

@@ -1,10 +1,9 @@
-using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// On/off button of the uGUI settings screen; the screen sets isOn from the saved settings and the
-/// press callbacks are wired in the scene.
+/// On/off button of the uGUI settings screen: a toggle; the screen sets isOn from the saved
+/// settings and the scene wires its value-changed callback (a press flips isOn).
 /// </summary>
-public class ToggleButton : MonoBehaviour
+public class ToggleButton : Toggle
 {
-	public bool isOn;
 }

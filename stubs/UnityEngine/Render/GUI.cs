@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's immediate-mode GUI (Unity is not in this build): settings are kept, nothing is drawn and no button is ever pressed.
+// Stand-in for UnityEngine's immediate-mode GUI (Unity is not in this build): settings are kept and nothing is drawn; a button reports the mouse click released over it.
 namespace UnityEngine
 {
     /// <summary>
@@ -24,9 +24,15 @@ namespace UnityEngine
         public static Color backgroundColor { get; set; }
         public static int depth { get; set; }
 
+        /// <summary>
+        /// True on the frame the left mouse button is released over the button, as Unity's
+        /// button reports a click. GUI space has y down from the top of the screen.
+        /// </summary>
         public static bool Button(Rect position, string text)
         {
-            return false;
+            Vector3 mouse = Input.mousePosition;
+            float y = Screen.height - mouse.y;
+            return Input.GetMouseButtonUp(0) && mouse.x >= position.x && mouse.x < position.x + position.width && y >= position.y && y < position.y + position.height;
         }
 
         public static void Label(Rect position, string text)
