@@ -705,6 +705,7 @@ public class Building : MonoBehaviour
 		else if ( m_HarvestButton != null ) 
 		{
 			m_HarvestButton.ReleaseHarvestButton(); 
+			m_HarvestButton = null;
 		}
 	}
 

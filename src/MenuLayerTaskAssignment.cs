@@ -470,7 +470,7 @@ public class MenuLayerTaskAssignment : MenuLayerIslandBase
 			m_SuccessCallback(m_SelectedPeople, taskLengthSeconds);
 		}
 
-		MenuSystem.Instance().StartMenu(m_MenuToReturnTo, false);
+		MenuRoot.Instance().StartMenu(m_MenuToReturnTo, false);
 	}
 
 	/// <summary>
