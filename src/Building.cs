@@ -1817,7 +1817,9 @@ public class Building : MonoBehaviour
     /// </summary>
     public void CancelPlacement()
     {
-        m_AwaitingPlacementConfirmation = false;
+        // A building given up stays locked until it is gone at the end of the frame, so its
+        // Update later in this frame does not confirm it again.
+        m_AwaitingPlacementConfirmation = !m_PlacementConfirmed;
         if (!m_PlacementConfirmed)
         {
             Jet.Singleton<WorldObjectManager>.Instance().RemoveBuilding(this);
