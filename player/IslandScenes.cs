@@ -53,8 +53,8 @@ namespace Player
 
         /// <summary>
         /// The island: the root with the harvest spawner, the camera looking down on the middle of
-        /// the default layouts, the ground tiers that hold them (the forest tier reaches out to the
-        /// entry point at z 17) and the boat offshore.
+        /// the default layouts, the sun, the ground tiers that hold the layouts (the forest tier
+        /// reaches out to the entry point at z 17) and the boat offshore.
         /// </summary>
         static void BuildIsland()
         {
@@ -71,6 +71,9 @@ namespace Player
             controller.m_MaxViewZ = 20f;
             cameraObject.AddComponent<ShadowCamera>();
             cameraObject.AddComponent<CameraWeatherEffects>();
+
+            // The sun, coloured and turned by the time of day.
+            Child(root, "Directional Light", new Vector3(40f, 30f, -15f)).AddComponent<Light>().gameObject.AddComponent<TODSkyLight>();
 
             Ground(root, "Ground", new Vector3(40f, 0f, -15f), new Vector3(80f, 2f, 50f));
             Ground(root, "Ground_Forest", new Vector3(39f, 0f, 15f), new Vector3(18f, 2f, 10f));

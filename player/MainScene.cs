@@ -55,12 +55,42 @@ namespace Player
             adRewards.button.SetActive(false);
 
             new GameObject("TODManager").AddComponent<TODManager>();
+            BuildAudioController();
             // One reminder a day after the game is put away.
             NotificationData reminder = new NotificationData();
             reminder.message = "NotificationReminder";
             reminder.delayHours = 24;
             new GameObject("LocalNotification").AddComponent<LocalNotification>().notifications.Add(reminder);
             new GameObject("DebugTools").AddComponent<DebugTools>();
+        }
+
+        /// <summary>
+        /// Plays the ambient and event sounds on the game's events; its fields name the clips it
+        /// plays (blank placeholders under Audio/).
+        /// </summary>
+        static void BuildAudioController()
+        {
+            AudioController audio = new GameObject("AudioController").AddComponent<AudioController>();
+            audio.fireCrackle = "Ambient/FireCrackle";
+            audio.lightning = new List<string> { "Lightning1", "Lightning2" };
+            audio.moralEarned = new List<string> { "GUI_MoraleUp1", "GUI_MoraleUp2" };
+            audio.stomachGrowls = new List<string> { "StomachGrowl1", "StomachGrowl2" };
+            audio.buildingPicked = "GUI_BuildingSelect";
+            audio.buildingUnpicked = "GUI_BuildingDeselect";
+            audio.waterGlug = "WaterGlug";
+            audio.turkeyGobble = "TurkeyGobble";
+            audio.treeRussle = "TreeRustle";
+            audio.treeWoodStrech = "TreeCreak";
+            audio.chopWood = "ChopWood";
+            audio.fishingStart = "FishingStart";
+            audio.fishingStop = "FishingStop";
+            audio.macheteChop = "MacheteChop";
+            audio.challangeComplete = "ChallengeComplete";
+            audio.challangeFailed = "ChallengeFailed";
+            audio.rainIn = "RainIn";
+            audio.rainLoop = "RainLoop";
+            audio.rainOut = "RainOut";
+            audio.wind = "Wind";
         }
 
         /// <summary>

@@ -88,12 +88,14 @@ namespace Player
         }
 
         /// <summary>
-        /// A button whose click calls onClick, as its scene or prefab wires it.
+        /// A button whose click calls onClick, as its scene or prefab wires it, and plays the
+        /// click sound (ButtonSound).
         /// </summary>
         internal static GameObject Button(string name, GameObject parent, UnityAction onClick)
         {
             Button button = Add<Button>(name, parent);
             button.onClick.AddListener(onClick);
+            button.gameObject.AddComponent<ButtonSound>();
             return button.gameObject;
         }
 

@@ -57,11 +57,16 @@ public abstract class IslandPlay : GameStart
     /// </summary>
     protected static void Tap(Building building)
     {
-        Host.Input.MousePosition = CameraController.GetInstance().GetCamera().WorldToScreenPoint(building.transform.position);
-        Host.Input.SetMouseButton(0, true);
-        Host.Step();
-        Host.Input.SetMouseButton(0, false);
-        Host.Step();
+        // A villager walking in front takes the tap, as on a phone; the player taps again.
+        for (int tries = 0; tries < 10 && WorldObjectManager.Instance().GetSelectedBuilding() != building; ++tries)
+        {
+            Host.Input.MousePosition = CameraController.GetInstance().GetCamera().WorldToScreenPoint(building.transform.position);
+            Host.Input.SetMouseButton(0, true);
+            Host.Step();
+            Host.Input.SetMouseButton(0, false);
+            Host.Step();
+            Host.Run(tries);
+        }
     }
 
     /// <summary>
