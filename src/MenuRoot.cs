@@ -95,7 +95,7 @@ public class MenuRoot : MonoBehaviour
 	{
 		s_Instance = this;
 		m_TexturePages = gameObject.AddComponent<TexturePageLoader>();
-		m_SpriteRenderer = gameObject.AddComponent<DRABETROSpriteRenderer>();
+		m_SpriteRenderer = gameObject.AddComponent<MenuSpriteRenderer>();
 	}
 
 	/// <summary>
@@ -589,6 +589,7 @@ public class MenuRoot : MonoBehaviour
 				layer.LateProcess();
 			}
 		}
+		m_SpriteRenderer.ClearSprites();
 		if (!m_Visible)
 		{
 			return;

@@ -113,6 +113,52 @@ public class WeatherTests : IslandSession
         Assert.Equal(new[] { "storm", "flat", "windy", "rain", "calm", "storm" }, seen);
     }
 
+    /// <summary>
+    /// The rain drops the menus drew this frame: the sprites with the rain's texture.
+    /// </summary>
+    static DRABETROSpriteRenderer.Sprite[] RainDrops()
+    {
+        MenuSpriteRenderer renderer = (MenuSpriteRenderer)MenuRoot.Instance().GetSpriteRenderer();
+        return renderer.GetSprites().Where(sprite => sprite.m_material.mainTexture.name == "RainDrop").ToArray();
+    }
+
+    static int LiveRainParticles()
+    {
+        object system = typeof(MenuLayerScreenSpaceWeatherVFX).GetField("m_WeatherParticleSystem", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(MenuLayerScreenSpaceWeatherVFX.GetInstance());
+        return ((SyraDex.SVGParticleSystem)system).GetNumActiveParticles();
+    }
+
+    [Fact]
+    public void RainFallsAcrossTheScreenUntilTheCalm()
+    {
+        RunIsolated(nameof(RainThenCalm));
+    }
+
+    void RainThenCalm()
+    {
+        StartIsland();
+
+        // What the HUD's weather button and the storm cycle call; the drops take 1.2 s to cross.
+        WeatherManager.Instance.LoadConfig("rain");
+        Host.Run(40);
+        for (int frame = 0; frame < 10; ++frame)
+        {
+            Host.Step();
+            DRABETROSpriteRenderer.Sprite[] drops = RainDrops();
+            Assert.Equal(LiveRainParticles(), drops.Length);
+            Assert.Contains(drops, drop => drop.m_verts[0].x > 0 && drop.m_verts[0].x < 1920 && drop.m_verts[0].y > 0 && drop.m_verts[0].y < 1080);
+        }
+
+        // Calm stops the rain: no new drops, and those falling fade out over their life.
+        int falling = RainDrops().Length;
+        WeatherManager.Instance.LoadConfig("calm");
+        Host.Step();
+        Assert.InRange(RainDrops().Length, 1, falling);
+        RunUntil(() => RainDrops().Length == 0, 40);
+        Host.Run(30);
+        Assert.Empty(RainDrops());
+    }
+
     sealed class ToleranceComparer : System.Collections.Generic.IEqualityComparer<float>
     {
         public bool Equals(float a, float b)
