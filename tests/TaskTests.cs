@@ -687,30 +687,17 @@ public class TaskTests : TaskPlay
 
         // A minute of work for each point of the Building cost (1), shared by the team's
         // Building skill (1 each).
-        TapSvg(screen, "Person0");
+        Svg.Tap("TaskAssignment", "Person0");
         Assert.Equal("Time: 00h 01m 00s", message.GetText());
-        TapSvg(screen, "Person0");
+        Svg.Tap("TaskAssignment", "Person0");
         Assert.Equal("Time: 00h 00m 30s", message.GetText());
-        TapSvg(screen, "Slot1");
+        Svg.Tap("TaskAssignment", "Slot1");
         Assert.Equal("Time: 00h 01m 00s", message.GetText());
-        TapSvg(screen, "Person0");
+        Svg.Tap("TaskAssignment", "Person0");
 
-        TapSvg(screen, "StartButton");
+        Svg.Tap("TaskAssignment", "StartButton");
         Assert.Equal(2, sent.Count);
         Assert.Equal(30, time);
         RunUntil(() => MenuRoot.Instance().GetCurrentMenuName() == "HUD", 60);
-    }
-
-    static void TapSvg(Jet.Menus.MenuLayer layer, string node)
-    {
-        Vector2 min;
-        Vector2 max;
-        layer.GetSVGResource().Find(node).GetBounds(out min, out max);
-        Vector2 viewport = layer.SVGSpaceToScreenSpace((min + max) * 0.5f);
-        Host.Input.MousePosition = new Vector2(viewport.x * Screen.width, viewport.y * Screen.height);
-        Host.Input.SetMouseButton(0, true);
-        Host.Step();
-        Host.Input.SetMouseButton(0, false);
-        Host.Run(3);
     }
 }
