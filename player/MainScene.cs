@@ -137,6 +137,7 @@ namespace Player
             menu.nameLabel = MenuScenes.Label("Name", content);
             menu.nameInput = MenuScenes.Add<InputField>("NameInput", content);
             menu.nameInput.gameObject.SetActive(false);
+            menu.nameInput.onEndEdit.AddListener(menu.NameChange);
             MenuScenes.Button("EditButton", content, menu.EditButtonPressed);
             MenuScenes.Button("PreviousButton", content, menu.Previous);
             MenuScenes.Button("NextButton", content, menu.Next);

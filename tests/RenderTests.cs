@@ -36,7 +36,7 @@ public class RenderTests : TouchPlay
         Assert.NotSame(shadows, ShadowCamera.Instance().m_GeneratedTexture);
         Assert.True(ShadowCamera.Instance().m_GeneratedTexture != null);
 
-        // The scenery (billboards, water, trees) runs on without error for a while.
+        // The scenery runs on without error for a while.
         RunUntil(() => Host.FrameCount % 300 == 0, 301);
     }
 }

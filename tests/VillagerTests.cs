@@ -50,8 +50,7 @@ public class VillagerTests : IslandSession
         Click(menu.contentAnchor.transform.Find("EditButton").gameObject);
         Assert.True(menu.nameInput.gameObject.activeSelf);
         menu.nameInput.text = NewName;
-        // What the name field sends when editing ends.
-        menu.NameChange(menu.nameInput.text);
+        menu.nameInput.onEndEdit.Invoke(menu.nameInput.text);
         Assert.Equal(NewName, living[0].Name);
         Assert.Equal(NewName, menu.nameLabel.text);
         Assert.False(menu.nameInput.gameObject.activeSelf);

@@ -68,10 +68,17 @@ namespace UnityEngine.UI
     }
 
     /// <summary>
-    /// Editable text field; the text is kept.
+    /// Editable text field; the text is kept, and onEndEdit carries it to its listeners.
     /// </summary>
     public class InputField : Selectable
     {
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
+        public SubmitEvent onEndEdit = new SubmitEvent();
+
         string m_Text = "";
 
         public string text
