@@ -265,8 +265,9 @@ public class AcceleratePopup : MenuScreen
 		{
 			skipTime.text = TaskAssignMenu.FormatTime(currentTask.GetTimeLeft());
 			// The price is recomputed every frame from the remaining time, so it drops as the task
-			// runs down.
-			mettleCost.text = GameSettingsDatabase.Instance().GetSecondsToPremium(currentTask.GetTimeLeft()).ToString();
+			// runs down, and Confrim charges the price shown.
+			mettlePrice = GameSettingsDatabase.Instance().GetSecondsToPremium(currentTask.GetTimeLeft());
+			mettleCost.text = mettlePrice.ToString();
 		}
 
 		// While the popup is visible at all, touches are marked as taken by menus so the camera

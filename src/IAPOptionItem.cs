@@ -81,9 +81,9 @@ public class IAPOptionItem : ScrollMenuItem
             // available.
             if( option.m_PremiumCost == 0 )
             {
+                buyButton.SetActive(false);
                 AdRewards.Instance().button = buyButton;
                 AdRewards.Instance().RequestAd();
-                buyButton.SetActive(false);
             }
 
             buttonIcon.gameObject.SetActive(true);

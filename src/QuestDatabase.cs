@@ -168,7 +168,7 @@ public class QuestDatabase : CSVDatabase
 			if (followTask != null)
 			{
 				List<Building> buildings = WorldObjectManager.Instance().GetBuildingsByID(followTask.m_BuildingType);
-				building = buildings.Find(x => x.HasInProgressSpecialAction() == false);
+				building = buildings.Find(x => x.IsPerformingTask() == false);
 
 				if (building != null)
 				{

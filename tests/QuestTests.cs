@@ -462,6 +462,35 @@ public class QuestTests : IslandPlay
     }
 
     [Fact]
+    public void AFollowOnLeavesStoneWaitingAtTheRocksToBeCollected()
+    {
+        RunIsolated(nameof(ExploreWhileTheRocksWait));
+    }
+
+    void ExploreWhileTheRocksWait()
+    {
+        StartPastTheTutorial();
+        CampFire fire = PlaceCampFire();
+        HarvestBuilding rocks = FindBuilding("A_Rocks_4x4").GetComponent<HarvestBuilding>();
+        rocks.HarvestEnabled = true;
+        Person miner = People()[People().Count - 1];
+        rocks.StartTask(HarvestDatabase.Instance().GetEntry("MineStone"), new List<Person> { miner });
+        Host.FrameStep = 1f;
+        RunUntil(() => rocks.HasHarvestAction(), 300);
+        Host.FrameStep = 1f / 30f;
+
+        // The follow-on only takes rocks with no task: the stone waiting there is not thrown away.
+        Tap(fire);
+        int row = QuestMenu.Instance().scrollPanel.items.IndexOf(QuestRow("Q_Explore"));
+        QuestAttemptPanel panel = Attempt(fire, row, 1);
+        Assert.True(Spin(panel, true, 50));
+        Click(panel.continueButton);
+
+        Assert.True(rocks.HasHarvestAction());
+        Assert.Equal(new List<Person> { miner }, People().FindAll(x => x.GetAllocatedBuilding() == rocks));
+    }
+
+    [Fact]
     public void AChallengeNeedingABuildingIsRefusedWithoutIt()
     {
         RunIsolated(nameof(NeedAShelter));
@@ -547,15 +576,12 @@ public class QuestTests : IslandPlay
         Assert.Equal(1, Profile.GetPremiumCoins());
         Assert.True(forest.HasInProgressSpecialAction());
         Click(IAPMenu.Instance().transform.Find("Content/CloseButton"));
-        Click(popup.cancel);
 
-        // Within INCENTIVISED_ADVERT_MAX_PREMIUM_COST an ad does it instead.
-        ContextButton(forest, "SPEED_UP");
-        Host.Step();
-        Click(popup.AdButton);
-        Host.Run(3);
+        // Under 50 seconds left it costs 1, and the price shown is the one charged.
+        RunUntil(() => popup.mettleCost.text == "1", 1800);
+        Click(popup.confirm);
         Assert.Equal("HUD", CurrentMenu());
-        Assert.Equal(1, Profile.GetPremiumCoins());
+        Assert.Equal(0, Profile.GetPremiumCoins());
         Assert.False(forest.HasInProgressSpecialAction());
     }
 
@@ -571,11 +597,14 @@ public class QuestTests : IslandPlay
         Profile.FastForwardTime(Today().GetSecondsLeftToday() - 30);
         Building forest = StartWoodHarvest();
 
-        // A minute's harvest with half a minute of daylight left: finishing it now costs 2.
+        // A minute's harvest with half a minute of daylight left: finishing it now costs 2, and
+        // within INCENTIVISED_ADVERT_MAX_PREMIUM_COST an ad does it instead.
         Assert.Equal("AcceleratePopup", CurrentMenu());
         Assert.Equal("2", AcceleratePopup.Instance().mettleCost.text);
-        Click(AcceleratePopup.Instance().confirm);
-        Assert.Equal(18, Profile.GetPremiumCoins());
+        Host.Step();
+        Click(AcceleratePopup.Instance().AdButton);
+        Host.Run(3);
+        Assert.Equal(20, Profile.GetPremiumCoins());
         Assert.False(forest.HasInProgressSpecialAction());
     }
 }

@@ -132,6 +132,15 @@ public class ShopTests : IslandSession
         // The next video is asked for at once and the button comes back when it is there.
         RunUntil(() => watch.activeSelf, 10);
 
+        // Opened again with the video waiting, the shop offers it at once.
+        Click(IAPMenu.Instance().contentAnchor.transform.Find("CloseButton").gameObject);
+        Host.Run(30);
+        GameObject shown = watch;
+        OpenShop();
+        RunUntil(() => shown == null, 60);
+        watch = BuyButton("IAP_EnergyForVideo");
+        RunUntil(() => watch.activeSelf, 10);
+
         // A video kept over 300 seconds is stale: a press on it only asks for a new one.
         PassTimeUntil(() => Time.realtimeSinceStartup > 400f, 400);
         coins = Coins();
