@@ -145,8 +145,9 @@ namespace Player
             menu.skillBars = MenuScenes.SkillBars(content);
             menu.moraleBar = MenuScenes.Morale("Morale", content);
 
-            // The quick button shown when a villager is tapped.
-            menu.characterButton = MenuScenes.Button("CharacterButton", obj, menu.Show);
+            // The quick button shown when a villager is tapped, while the card is hidden: under
+            // the canvas, outside the card's CanvasGroup.
+            menu.characterButton = MenuScenes.Button("CharacterButton", canvas, menu.Show);
             menu.buttonIcon = MenuScenes.Picture("Portrait", menu.characterButton);
             menu.buttonName = MenuScenes.Label("Name", menu.characterButton);
         }

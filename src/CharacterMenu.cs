@@ -132,7 +132,7 @@ public class CharacterMenu : MonoBehaviour
         // Renames whoever sits at lastIndex, so it must run before Next, Previous or Show changes
         // the list or the index.
         Jet.Singleton<PeopleManager>.Instance().ChangeName( remaining[lastIndex], newName );
-		nameLabel.text = newName;
+		nameLabel.text = remaining[lastIndex].Name;
 
 		// Assumes the challenge island scene; any other scene controller makes this cast null and
 		// the save call throws.

@@ -78,6 +78,7 @@ public class AudioTests : IslandSession
         Assert.True(settings.soundToggle.isOn);
 
         // A press on the toggle switches it.
+        Phone.AssertCanTouch(settings.soundToggle);
         settings.soundToggle.isOn = !settings.soundToggle.isOn;
         Assert.Equal(0f, AudioListener.volume);
         Click(settings.contentAnchor.transform.Find("CancelButton").gameObject);

@@ -157,7 +157,7 @@ public abstract class TouchPlay : GameStart
         {
             if (option.label.text == label)
             {
-                option.GetComponent<Button>().onClick.Invoke();
+                Phone.Press(option.GetComponent<Button>());
                 Host.Step();
                 return true;
             }
@@ -345,9 +345,7 @@ public abstract class TouchPlay : GameStart
     /// </summary>
     protected static void Click(GameObject buttonObject)
     {
-        Button button = buttonObject.GetComponent<Button>();
-        Assert.True(buttonObject.activeInHierarchy && button.interactable, buttonObject.name + " cannot be pressed");
-        button.onClick.Invoke();
+        Phone.Press(buttonObject);
         Host.Step();
     }
 

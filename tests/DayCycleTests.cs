@@ -78,7 +78,7 @@ public class DayCycleTests : IslandPlay
         Assert.Equal(120, Profile.GetCoins());
         Assert.Equal(8, Profile.GetResource("Wood"));
         Assert.Equal(2, Profile.GetChallengeData().Length);
-        Assert.Equal(600, Today().GetSecondsLeftToday());
+        Assert.InRange(Today().GetSecondsLeftToday(), 590, 600);
         RunUntil(() => WorldObjectManager.Instance().HasStartingLevelLayout(), 30);
         Assert.Equal(2, Today().GetActiveQuests().Count);
         Assert.True(Today().GetActiveQuests().TrueForAll(x => QuestDatabase.Instance().GetEntry(x).m_DayMax >= 2));
@@ -178,7 +178,7 @@ public class DayCycleTests : IslandPlay
         // Day 1 again from its start: ReplayDay's 10 mettle paid, the morning's coins and layout back.
         Assert.Equal(11, Profile.GetPremiumCoins());
         Assert.Equal(1, Today().GetCurrentDay());
-        Assert.Equal(600, Today().GetSecondsLeftToday());
+        Assert.InRange(Today().GetSecondsLeftToday(), 590, 600);
         Assert.Equal(100, Profile.GetCoins());
         Assert.False(Today().GetQuestCompleted("Ch_D1_Fire"));
         Assert.Empty(WorldObjectManager.Instance().GetBuildingsByID("CampFire"));

@@ -9,6 +9,55 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
+/// What a finger can do on a uGUI control: only one that is active and interactable, under no
+/// CanvasGroup that is hidden or lets touches through.
+/// </summary>
+static class Phone
+{
+    /// <summary>
+    /// Waits, as a finger would, up to ten seconds of frames for the control to be shown and take
+    /// touches, then fails if it still cannot be touched.
+    /// </summary>
+    public static void AssertCanTouch(UnityEngine.UI.Selectable control)
+    {
+        for (int frame = 0; frame < 600 && Blocker(control) != null; ++frame)
+        {
+            Host.Step();
+        }
+        string blocker = Blocker(control);
+        Assert.True(blocker == null, (control == null ? "the control" : control.name) + " cannot be pressed: " + blocker);
+    }
+
+    static string Blocker(UnityEngine.UI.Selectable control)
+    {
+        if (control == null || !control.gameObject.activeInHierarchy || !control.interactable)
+        {
+            return "it is not shown or not interactable";
+        }
+        for (UnityEngine.Transform up = control.transform; up != null; up = up.parent)
+        {
+            UnityEngine.CanvasGroup group = up.GetComponent<UnityEngine.CanvasGroup>();
+            if (group != null && (group.alpha <= 0f || !group.blocksRaycasts))
+            {
+                return "it is under a hidden or untouchable " + up.name;
+            }
+        }
+        return null;
+    }
+
+    public static void Press(UnityEngine.UI.Button button)
+    {
+        AssertCanTouch(button);
+        button.onClick.Invoke();
+    }
+
+    public static void Press(UnityEngine.GameObject button)
+    {
+        Press(button.GetComponent<UnityEngine.UI.Button>());
+    }
+}
+
+/// <summary>
 /// Starts the game as the player does, on a fresh engine and an empty save folder.
 /// </summary>
 public abstract class GameStart : IDisposable

@@ -53,14 +53,28 @@ public abstract class IslandPlay : GameStart
     }
 
     /// <summary>
-    /// A finger down and up on the building, through the island's camera.
+    /// A finger down and up on the building, through the island's camera, where the player sees
+    /// it: a villager in front takes the tap, as on a phone, so the player taps a part of the
+    /// building that no one hides, or again once people have moved.
     /// </summary>
     protected static void Tap(Building building)
     {
-        // A villager walking in front takes the tap, as on a phone; the player taps again.
+        Camera camera = CameraController.GetInstance().GetCamera();
         for (int tries = 0; tries < 10 && WorldObjectManager.Instance().GetSelectedBuilding() != building; ++tries)
         {
-            Host.Input.MousePosition = CameraController.GetInstance().GetCamera().WorldToScreenPoint(building.transform.position);
+            Vector3 spot = building.transform.position;
+            Bounds box = building.GetComponentInChildren<Collider>().bounds;
+            for (int i = 0; i < 27; ++i)
+            {
+                Vector3 point = box.center + Vector3.Scale(box.extents * 0.9f, new Vector3(i % 3 - 1, i / 3 % 3 - 1, i / 9 - 1));
+                RaycastHit hit;
+                if (Physics.Raycast(camera.ScreenPointToRay(camera.WorldToScreenPoint(point)), out hit) && hit.collider.GetComponentInParent<Building>() == building)
+                {
+                    spot = point;
+                    break;
+                }
+            }
+            Host.Input.MousePosition = camera.WorldToScreenPoint(spot);
             Host.Input.SetMouseButton(0, true);
             Host.Step();
             Host.Input.SetMouseButton(0, false);
@@ -74,9 +88,7 @@ public abstract class IslandPlay : GameStart
     /// </summary>
     protected static void Click(Component target)
     {
-        Button button = target.GetComponent<Button>();
-        Assert.True(target.gameObject.activeInHierarchy && button.interactable, target.name + " is not there to press");
-        button.onClick.Invoke();
+        Phone.Press(target.gameObject);
     }
 
     protected static void Click(GameObject target)
@@ -149,6 +161,7 @@ public abstract class IslandPlay : GameStart
     /// </summary>
     protected static bool Spin(QuestAttemptPanel panel, bool win, int chance)
     {
+        Phone.AssertCanTouch(panel.startButton.GetComponent<Button>());
         int seed = 0;
         while (true)
         {

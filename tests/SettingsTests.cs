@@ -16,12 +16,13 @@ public class SettingsTests : ReturningPlayer
 {
     static void Click(GameObject button)
     {
-        button.GetComponent<Button>().onClick.Invoke();
+        Phone.Press(button);
         Host.Step();
     }
 
     static void Press(Toggle toggle)
     {
+        Phone.AssertCanTouch(toggle);
         toggle.isOn = !toggle.isOn;
         Host.Step();
     }

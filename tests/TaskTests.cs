@@ -46,7 +46,7 @@ public abstract class TaskPlay : GameStart
         {
             if (option.label.text == label)
             {
-                option.GetComponent<Button>().onClick.Invoke();
+                Phone.Press(option.GetComponent<Button>());
                 Host.Run(15);
                 return true;
             }
@@ -113,7 +113,7 @@ public abstract class TaskPlay : GameStart
 
     protected static void PressContext(string id)
     {
-        ContextButtons().First(b => Private<HUDContextButtonData>(b, "contextButtonData").m_ID == id).GetComponent<Button>().onClick.Invoke();
+        Phone.Press(ContextButtons().First(b => Private<HUDContextButtonData>(b, "contextButtonData").m_ID == id).GetComponent<Button>());
         Host.Run(10);
     }
 
@@ -141,14 +141,14 @@ public abstract class TaskPlay : GameStart
         for (int i = 0; i < count; ++i)
         {
             RunUntil(() => !Menu().scrollPanel.Animating, 60);
-            Menu().scrollPanel.items.Cast<AssignPersonMenuItem>().First(r => r.gameObject.activeSelf && !r.unavailableAnchor.activeSelf).GetComponent<Button>().onClick.Invoke();
+            Phone.Press(Menu().scrollPanel.items.Cast<AssignPersonMenuItem>().First(r => r.gameObject.activeSelf && !r.unavailableAnchor.activeSelf).GetComponent<Button>());
             Host.Run(15);
         }
     }
 
     protected static void CancelTaskScreen()
     {
-        Menu().contentAnchor.transform.Find("CancelButton").GetComponent<Button>().onClick.Invoke();
+        Phone.Press(Menu().contentAnchor.transform.Find("CancelButton").gameObject);
         Host.Run(5);
         RunUntil(() => MenuSystem.Instance().GetCurrentMenuName() != "HUD" || Menu().GetComponent<CanvasGroup>().alpha == 0f, 120);
     }
@@ -163,7 +163,7 @@ public abstract class TaskPlay : GameStart
     /// </summary>
     protected static void StartTask()
     {
-        Menu().startTaskButton.onClick.Invoke();
+        Phone.Press(Menu().startTaskButton);
         Host.Run(5);
         RunUntil(() => MenuSystem.Instance().GetCurrentMenuName() != "HUD" || Menu().GetComponent<CanvasGroup>().alpha == 0f, 120);
     }
@@ -174,7 +174,7 @@ public abstract class TaskPlay : GameStart
     /// </summary>
     protected static Building Build(string id, Vector3 spot)
     {
-        HUD.Instance().buildButton.GetComponent<Button>().onClick.Invoke();
+        Phone.Press(HUD.Instance().buildButton);
         RunUntil(() => Popups().Count > 0 || MenuSystem.Instance().GetCurrentMenuName() == "Build", 300);
         ReadPopups();
         RunUntil(() => MenuSystem.Instance().GetCurrentMenuName() == "Build", 300);
@@ -258,11 +258,11 @@ public abstract class TaskPlay : GameStart
         int day = progress.GetCurrentDay();
         PlayerProfile.Instance().FastForwardTime(progress.GetSecondsLeftToday() + 1);
         RunUntil(() => HUD.Instance().endOfDayButton.activeSelf, 300);
-        HUD.Instance().endOfDayButton.GetComponent<Button>().onClick.Invoke();
+        Phone.Press(HUD.Instance().endOfDayButton);
         RunUntil(() => Popups().Count > 0 || MenuSystem.Instance().GetCurrentMenuName() == "DaySummary", 300);
         ReadPopups();
         RunUntil(() => MenuSystem.Instance().GetCurrentMenuName() == "DaySummary", 300);
-        Object.FindObjectsOfType(typeof(DaySummary)).Cast<DaySummary>().First().continueButton.GetComponent<Button>().onClick.Invoke();
+        Phone.Press(Object.FindObjectsOfType(typeof(DaySummary)).Cast<DaySummary>().First().continueButton);
         RunUntilPopup();
         ReadPopups();
         RunUntil(() => ChallengeNow() == ChallengeState.Normal && Island().GetChallengeProgressData().GetCurrentDay() == day + 1, 900);
@@ -348,7 +348,7 @@ public class TaskTests : TaskPlay
         Assign(1);
         Assert.Equal("00h 00m 27s", Menu().timeLabel.text);
         Person second = Chosen().Single(p => p != first);
-        Menu().personSlots[1].GetComponent<Button>().onClick.Invoke();
+        Phone.Press(Menu().personSlots[1].GetComponent<Button>());
         Host.Run(15);
         Assert.False(Menu().IsAssigned(second.Id));
         Assert.Equal("00h 00m 30s", Menu().timeLabel.text);
@@ -524,7 +524,7 @@ public class TaskTests : TaskPlay
         AssignPersonMenuItem busyRow = Menu().scrollPanel.items.Cast<AssignPersonMenuItem>().Single(r => r.gameObject.activeSelf && r.unavailableAnchor.activeSelf);
         Assert.Equal(busy.Name, busyRow.nameLabel.text);
         Assert.Equal("Unavailable", busyRow.unavailableLabel.text);
-        busyRow.GetComponent<Button>().onClick.Invoke();
+        Phone.Press(busyRow.GetComponent<Button>());
         Host.Run(15);
         Assert.False(Menu().IsAssigned(busy.Id));
         Assert.False(Menu().startTaskButton.interactable);

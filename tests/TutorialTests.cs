@@ -51,14 +51,13 @@ public abstract class IslandSession : GameStart
         RunUntil(() => PopupButton(label) != null, 900);
         Button button = PopupButton(label);
         CanvasGroup popup = button.GetComponentInParent<CanvasGroup>();
-        button.onClick.Invoke();
+        Phone.Press(button);
         RunUntil(() => popup == null, 60);
     }
 
     protected static void Click(GameObject button)
     {
-        Assert.True(button.activeInHierarchy, button.name + " is not shown");
-        button.GetComponent<Button>().onClick.Invoke();
+        Phone.Press(button);
     }
 
     /// <summary>

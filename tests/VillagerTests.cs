@@ -47,6 +47,14 @@ public class VillagerTests : IslandSession
         Click(menu.contentAnchor.transform.Find("NextButton").gameObject);
         Assert.Equal(living[0].Name, menu.nameLabel.text);
 
+        // An emptied name keeps the generated one, and the card shows it.
+        string generated = living[0].Name;
+        Click(menu.contentAnchor.transform.Find("EditButton").gameObject);
+        menu.nameInput.text = string.Empty;
+        menu.nameInput.onEndEdit.Invoke(menu.nameInput.text);
+        Assert.Equal(generated, living[0].Name);
+        Assert.Equal(generated, menu.nameLabel.text);
+
         Click(menu.contentAnchor.transform.Find("EditButton").gameObject);
         Assert.True(menu.nameInput.gameObject.activeSelf);
         menu.nameInput.text = NewName;
@@ -92,8 +100,7 @@ public class VillagerTests : IslandSession
         AssignAndStart();
         List<Person> workers = people.FindAll(p => p.GetAllocatedBuilding() == forest);
         Assert.Equal(5, workers.Count);
-        Host.Run(400);
-        Assert.All(workers, p => Assert.True((p.GetAICharacter().transform.position - forest.transform.position).magnitude < 6f));
+        RunUntil(() => workers.TrueForAll(p => (p.GetAICharacter().transform.position - forest.transform.position).magnitude < 6f), 600);
         Assert.All(people.Except(workers), p => Assert.True((p.GetAICharacter().transform.position - forest.transform.position).magnitude > 10f));
     }
 }
