@@ -763,8 +763,8 @@ public class QuestAttemptPanel : MenuScreen
             {
                 personIcons[i].sprite = peopleSelected[i].GetRender();
 
-                personIcons[i].GetComponentInChildren<Text>().text = peopleSelected[i].Name;
                 personIcons[i].transform.parent.gameObject.SetActive(true);
+                personIcons[i].GetComponentInChildren<Text>().text = peopleSelected[i].Name;
             }
             else
             {

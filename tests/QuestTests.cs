@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using StandIn;
 using UnityEngine;
@@ -334,6 +335,10 @@ public class QuestTests : IslandPlay
         Click(done);
         Host.Run(2);
         Assert.Equal("QuestMenu", CurrentMenu());
+
+        // A second attempt with more people than the first shows each of them.
+        panel = Attempt(fire, QuestMenu.Instance().scrollPanel.items.IndexOf(QuestRow("Q_Forage")), 3);
+        Assert.Equal(3, panel.personIcons.Select(icon => icon.GetComponentInChildren<Text>()).Where(label => label != null).Select(label => label.text).Intersect(People().Select(p => p.Name)).Count());
     }
 
     [Fact]
