@@ -63,8 +63,18 @@ public class MenuOptionBuildMenuItem : MenuOption {
 		base.Process();
 	}
 	
+	/// <summary>
+	/// Locked by the rule of the uGUI BuildMenuItem: before its unlock day or at its hard build cap,
+	/// unless anything may be built.
+	/// </summary>
 	public bool IsLocked() {
-		return false;
+		EconomyLevelData entry = EconomyDatabase.Instance().GetEntry(m_CurrentObjectID, 1);
+		if(GameConfig.GameCheats.CAN_BUILD_ANYTHING || entry == null) {
+			return false;
+		}
+		ChallengeProgressData challenge = PlayerProfile.Instance().GetCurrentChallengeData();
+		int currentDay = challenge != null ? challenge.GetCurrentDay() : 1;
+		return currentDay < entry.m_PreReqLevel || Singleton<WorldObjectManager>.Instance().GetBuildingCount(m_CurrentObjectID) >= entry.m_MaxCount;
 	}
 
 	public void RefreshInternal(string databaseID) {

@@ -667,6 +667,22 @@ public class BuildTests : TouchPlay
         SyraDex.SVGEntity item = menu.GetSVGResource().Find("Item1");
         Assert.Equal("SHELTER", ((SyraDex.SVGText)item.Find(item, "ItemName", typeof(SyraDex.SVGText))).GetText());
 
+        // The workbench, unlocked on day 2, and a second campfire, past its cap, stay in the menu.
+        foreach (string locked in new[] { "Item2", "Item0" })
+        {
+            SyraDex.SVGEntity tile = menu.GetSVGResource().Find(locked);
+            Vector3 from = ScreenOfSvg(menu, tile.Find(tile, "ItemImage", typeof(SyraDex.SVGImage)));
+            FingerDown(from);
+            for (int i = 1; i <= 5; ++i)
+            {
+                MoveFinger(from + new Vector3(100f * i, 0f, 0f));
+            }
+            LiftFinger();
+        }
+        Assert.Empty(Jet.Singleton<WorldObjectManager>.Instance().GetBuildingsByID("Workbench"));
+        Assert.Single(Jet.Singleton<WorldObjectManager>.Instance().GetCampFires());
+        Assert.Equal("BuildMenu", MenuRoot.Instance().GetCurrentMenuName());
+
         // Pressed and drawn out to the right, off the menu, the shelter comes and the menus
         // return to the HUD; it follows the finger and, let go on free ground, asks for builders.
         Vector3 press = ScreenOfSvg(menu, item.Find(item, "ItemImage", typeof(SyraDex.SVGImage)));
