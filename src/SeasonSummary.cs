@@ -253,6 +253,15 @@ public class SeasonSummary : MenuScreen
     SeasonHistory history = PlayerProfile.Instance().GetSeasonHistory(PlayerProfile.Instance().Season);
     // Records how many people are alive in this season's history before the new season starts.
     history.m_People = Jet.Singleton<PeopleManager>.Instance().GetAllPeople().FindAll(delegate (Person x) { return !x.IsDead(); }).Count;
+    if(scenario != null)
+    {
+      // The reward as Init shows it: the first reward key, by its building name.
+      foreach(string key in scenario.m_EndofDayRewards.Keys)
+      {
+        history.m_Reward = Building.GetLocalisedName(key);
+        break;
+      }
+    }
 
     SceneControllerChallengeIsland island = SceneManager.Instance().GetCurrentSceneController() as SceneControllerChallengeIsland;
     if (island != null)

@@ -222,10 +222,10 @@ public class Settings : MenuScreen
         PlayerProfile.Instance().SetLangauge((PlayerProfile.Language)lang);
         Debug.Log(SyraDex.DictionaryManager.GetPhraseFromDefultDictionary("LanguageTest"));
 
-        // Clears every selection mark after a language change; none is set again here.
+        // Marks the chosen language's flag alone, matched by name as Init does.
         for (int i = 0; i < Flags.Count; i++)
         {
-            Flags[i].transform.GetChild(0).gameObject.SetActive(false);
+            Flags[i].transform.GetChild(0).gameObject.SetActive(Flags[i].name == PlayerProfile.Instance().GetLanguageFlag());
         }
 
         if (langIcon)

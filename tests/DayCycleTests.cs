@@ -284,6 +284,8 @@ public class DayCycleTests : IslandPlay
         SeasonSummary season = (SeasonSummary)MenuSystem.Instance().GetCurrentScreen();
         RunUntil(() => season.continueButton.activeSelf, 600);
         Assert.Equal("1/15", season.completeText.text);
+        string reward = season.rewardName.text;
+        Assert.NotEqual(string.Empty, reward);
         int staying = People().FindAll(x => !x.IsDead() && !x.m_IsLeaving).Count;
         Click(season.continueButton);
         Host.Run(10);
@@ -308,6 +310,7 @@ public class DayCycleTests : IslandPlay
         Assert.Equal("1", row.dayText.text);
         Assert.Equal("1/15", row.starsText.text);
         Assert.Equal(staying + "/20", row.peopleText.text);
+        Assert.Equal(reward, row.unlockText.text);
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using StandIn;
@@ -87,8 +88,12 @@ public class SettingsTests : ReturningPlayer
         Click(settings.flagButton);
         Assert.Equal(1.0f, settings.flags.GetComponent<CanvasGroup>().alpha);
         Assert.Equal(0.0f, settings.mainOptions.GetComponent<CanvasGroup>().alpha);
+        // Each pick marks its flag alone; Turkish shows Turkish.
+        Click(settings.Flags[(int)PlayerProfile.Language.eTurkish].gameObject);
+        Assert.Equal("Türkçe", DictionaryManager.GetPhraseFromDefultDictionary("LanguageTest"));
         Click(settings.Flags[(int)PlayerProfile.Language.eFrench].gameObject);
         Assert.Equal("french", settings.langIcon.sprite.name);
+        Assert.Equal(new[] { settings.Flags[(int)PlayerProfile.Language.eFrench] }, settings.Flags.Where(flag => flag.transform.GetChild(0).gameObject.activeSelf));
 
         // Cancel goes back a page, then saves and leaves.
         Click(Child(settings, "CancelButton"));
