@@ -45,9 +45,9 @@ namespace Player
             menuSystem.canvasRoot = menus;
             menuSystem.menuEntries = new List<MenuScreen>();
 
-            // Bundles come from this machine's streaming assets, never from the address in the code.
+            // Bundles come from the server's stand-in beside the player, never from the address in the code.
             BundleLoader bundleLoader = new GameObject("BundleLoader").AddComponent<BundleLoader>();
-            bundleLoader.url = "file://" + Application.streamingAssetsPath + "/";
+            bundleLoader.url = "file://" + Application.dataPath + "BundleServer/";
 
             AdRewards adRewards = new GameObject("AdRewards").AddComponent<AdRewards>();
             adRewards.button = new GameObject("AdButton");

@@ -96,7 +96,7 @@ public class FrontEndTests : GameStart
         Assert.Equal(new List<string> { "Frontend", "HomeIsland2" }, scenes);
         Assert.True(coveredWhileLoading);
 
-        // The bundled copy (version 1) is the newest there is; it is remembered.
+        // The bundled copy and the server's stand-in both hold version 1; it is remembered.
         Assert.True(BundleLoader.Instance().Loaded);
         Assert.Equal(1, PlayerPrefs.GetInt("bundle", -1));
         // Every uGUI screen is loaded under the canvas, the tables are filled, and with no save
@@ -134,15 +134,22 @@ public class FrontEndTests : GameStart
 
     void NewerBundlesFromTheServer()
     {
+        // A copy of the server's stand-in, with a newer build listing one more bundle.
+        string shipped = Path.Combine(Application.dataPath, "BundleServer");
+        foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(m_SaveFolder, "server", Path.GetRelativePath(shipped, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
         string folder = Path.Combine(m_SaveFolder, "server", "AssetBundles", "prod", "Android");
-        Directory.CreateDirectory(folder);
         File.WriteAllText(Path.Combine(folder, "version.txt"), "2");
-        File.WriteAllText(Path.Combine(folder, "Android"), string.Empty);
         File.WriteAllText(Path.Combine(folder, "Android.manifest"), "AssetBundleManifest:\n  AssetBundleInfos:\n    Info_0:\n      Name: islands\n");
         File.WriteAllText(Path.Combine(folder, "islands"), string.Empty);
         StartWithBundleServer(Path.Combine(m_SaveFolder, "server"));
 
         RunUntil(() => GameState() == "eIdle", 2000);
+        Assert.True(BundleLoader.Instance().Loaded);
         Assert.Equal(2, PlayerPrefs.GetInt("bundle", -1));
     }
 
