@@ -134,16 +134,11 @@ public class FrontEndTests : GameStart
 
     void NewerBundlesFromTheServer()
     {
-        // A copy of the server's stand-in, with a newer build listing one more bundle.
-        string shipped = Path.Combine(Application.dataPath, "BundleServer");
-        foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-        {
-            string copy = Path.Combine(m_SaveFolder, "server", Path.GetRelativePath(shipped, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-        }
+        // A server folder with a newer build listing one more bundle.
         string folder = Path.Combine(m_SaveFolder, "server", "AssetBundles", "prod", "Android");
+        Directory.CreateDirectory(folder);
         File.WriteAllText(Path.Combine(folder, "version.txt"), "2");
+        File.WriteAllText(Path.Combine(folder, "Android"), string.Empty);
         File.WriteAllText(Path.Combine(folder, "Android.manifest"), "AssetBundleManifest:\n  AssetBundleInfos:\n    Info_0:\n      Name: islands\n");
         File.WriteAllText(Path.Combine(folder, "islands"), string.Empty);
         StartWithBundleServer(Path.Combine(m_SaveFolder, "server"));
