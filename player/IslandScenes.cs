@@ -44,7 +44,8 @@ namespace Player
         }
 
         /// <summary>
-        /// The front end only passes on to the island; SceneManager needs its root.
+        /// The front end passes on to the island at boot and holds the main menu later; SceneManager
+        /// needs its root.
         /// </summary>
         static void BuildFrontend()
         {

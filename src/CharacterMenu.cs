@@ -134,9 +134,7 @@ public class CharacterMenu : MonoBehaviour
         Jet.Singleton<PeopleManager>.Instance().ChangeName( remaining[lastIndex], newName );
 		nameLabel.text = remaining[lastIndex].Name;
 
-		// Assumes the challenge island scene; any other scene controller makes this cast null and
-		// the save call throws.
-		SceneControllerChallengeIsland scene = SceneManager.Instance().GetCurrentSceneController() as SceneControllerChallengeIsland;
+		SceneControllerIslandBase scene = SceneManager.Instance().GetCurrentSceneController() as SceneControllerIslandBase;
 		scene.RequestAutoSave();
 	}
 

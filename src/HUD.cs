@@ -153,10 +153,11 @@ public class HUD : MenuScreen
 
     public void MainMenu()
     {
+        SceneControllerIslandBase island = SceneManager.Instance().GetCurrentSceneController() as SceneControllerIslandBase;
         // Leaving is ignored while the world object manager reports busy.
-        if( sc != null && Jet.Singleton<WorldObjectManager>.Instance().IsBusy() == false )
+        if( island != null && Jet.Singleton<WorldObjectManager>.Instance().IsBusy() == false )
         {
-            sc.ReturnToFrontEnd();
+            island.ReturnToFrontEnd();
         }
     }
 

@@ -176,9 +176,7 @@ public class MenuLayerHUD : MenuLayerIslandBase
 				//Don't allow back button while building
 				if (!Singleton<WorldObjectManager>.Instance().IsBusy())
 				{
-					// CId is used without a null check, so this event assumes a challenge island
-					// scene.
-					CId.ReturnToFrontEnd();
+					(SceneManager.Instance().GetCurrentSceneController() as SceneControllerIslandBase).ReturnToFrontEnd();
 					MenuRoot.Instance().GetMenuVars().MenuEvent = (int)MENU_EVENT.MENU_EVENT_NONE;
 				}
 			}

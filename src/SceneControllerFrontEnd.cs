@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Front-end scene: loads the shared scene setup, draws shadows, then starts the home island level.
+/// Front-end scene: loads the shared scene setup, draws shadows, then on the first entry starts the
+/// home island level; a later entry, back from an island, shows the main menu.
 /// </summary>
 public class SceneControllerFrontEnd : SceneController
 {
@@ -22,6 +23,13 @@ public class SceneControllerFrontEnd : SceneController
         if(ShadowCamera.Instance() != null)
         {
             ShadowCamera.Instance().GenerateShadows();
+        }
+
+        if(m_EnterSceneCount > 1)
+        {
+            HUD.Instance().Hide();
+            MenuRoot.Instance().StartMenu("MainMenu", false);
+            return;
         }
 
         // with no challenge in progress, we want to load straight in for a challenge

@@ -17,6 +17,7 @@ public class SceneControllerHomeIsland : SceneControllerIslandBase
         base.Begin();
 
         MenuSystem.Instance().StartMenu("HUD", true);
+        MenuRoot.Instance().StartMenu("HUD", false);
 
         // set night/day and weather (temporary)
         WeatherManager.Instance.LoadConfig("calm");

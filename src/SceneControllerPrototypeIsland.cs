@@ -14,6 +14,7 @@ public class SceneControllerPrototypeIsland : SceneControllerIslandBase
 
         // Runs after base.Begin so the scene setup prefab already exists.
         MenuSystem.Instance().StartMenu("HUD", true);
+        MenuRoot.Instance().StartMenu("HUD", false);
 
         WeatherManager.Instance.LoadConfig("calm");
     }

@@ -56,9 +56,11 @@ public class AudioTests : IslandSession
         Assert.False(AudioManager.Instance().IsSFXPlaying("Ambient/ChopWood"));
         Assert.NotNull(Source("EOD_Star2"));
 
-        // Leaving the island stops its music; the island that opens next starts it again.
+        // Leaving the island stops its music; the island resumed from the main menu starts it again.
         Click(HUD.Instance().transform.Find("MainMenuButton").gameObject);
         RunUntil(() => !music.isPlaying, 120);
+        FrontEndTests.WaitForMainMenu();
+        Svg.Tap("MainMenu", "ResumeChallengeButton");
         RunUntil(() => music.isPlaying, 600);
     }
 

@@ -136,7 +136,7 @@ public class DayCycleTests : IslandPlay
         Assert.Equal("HUD", menus.GetCurrentMenuName());
 
         // On the last day its confirm leads to the challenge summary, whose confirm leaves for the
-        // front end with no challenge in progress: the island starts a new one.
+        // main menu with no challenge in progress: the level select starts a new one.
         for (int day = 2; day < 5; ++day)
         {
             OpenDaySummary();
@@ -149,6 +149,10 @@ public class DayCycleTests : IslandPlay
         RunUntil(() => menus.GetCurrentMenuName() == "ChallengeSummary" && !menus.IsChangingMenu(), 120);
         Assert.Equal(5, Today().GetCurrentDay());
         menus.GetMenuVars().MenuEvent = MenuLayer.EVENT_CONFIRM;
+        FrontEndTests.WaitForMainMenu();
+        Svg.Tap("MainMenu", "NewChallengeButton");
+        RunUntil(() => menus.GetCurrentMenuName() == "LevelSelect", 10);
+        Svg.Tap("LevelSelect", "Level0");
         WaitForTheIslandAgain();
         Assert.True(Game.Instance().IsStartingNewLevel());
         Assert.Equal(1, Today().GetCurrentDay());

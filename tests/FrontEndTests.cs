@@ -164,13 +164,20 @@ public class FrontEndTests : GameStart
     // J3 -----------------------------------------------------------------------------------------
 
     /// <summary>
-    /// Nothing in the game starts the SVG main menu (the front end forwards to the island at
-    /// once), so it is started by name, as the front end's menu list would.
+    /// Leaves the island through the SVG HUD's main menu button: the front end shows the main menu,
+    /// with neither HUD over it.
     /// </summary>
     static void OpenMainMenu()
     {
-        MenuRoot.Instance().StartMenu("MainMenu", false);
-        RunUntil(() => MenuRoot.Instance().GetCurrentMenuName() == "MainMenu", 10);
+        Svg.Tap("HUD", "MainMenuButton");
+        WaitForMainMenu();
+    }
+
+    internal static void WaitForMainMenu()
+    {
+        RunUntil(() => SceneManager.Instance().GetCurrentSceneID() == "Frontend" && MenuRoot.Instance().GetCurrentMenuName() == "MainMenu" && LoadingScreen.Instance().IsFullyHidden(), 600);
+        Assert.Equal(0f, HUD.Instance().GetComponent<CanvasGroup>().alpha);
+        Assert.False(Svg.Layer("HUD").HasFocus());
     }
 
     [Fact]
@@ -188,6 +195,7 @@ public class FrontEndTests : GameStart
         Svg.Tap("MainMenu", "HomeIslandButton");
         RunUntil(Loaded, 1000);
 
+        // The home island's SVG HUD leaves it too.
         OpenMainMenu();
         Svg.Tap("MainMenu", "NewChallengeButton");
         RunUntil(() => MenuRoot.Instance().GetCurrentMenuName() == "LevelSelect", 10);
@@ -220,10 +228,6 @@ public class FrontEndTests : GameStart
         // The prototype button shows only with the cheat on, and takes no tap while hidden.
         Svg.Tap("MainMenu", "LoadPrototypeButton");
         Assert.Equal("MainMenu", MenuRoot.Instance().GetCurrentMenuName());
-        Svg.Tap("MainMenu", "HomeIslandButton");
-        RunUntil(Loaded, 1000);
-
-        OpenMainMenu();
         Svg.Tap("MainMenu", "NewChallengeButton");
         RunUntil(() => MenuRoot.Instance().GetCurrentMenuName() == "LevelSelect", 10);
         Svg.Tap("LevelSelect", "Level0");
@@ -231,7 +235,7 @@ public class FrontEndTests : GameStart
         Svg.Tap("MenuLayerGenericPopup", "Button01_002");
         Host.Run(60);
         Assert.False(MenuRoot.Instance().IsPopupShown());
-        Assert.Equal("HomeIsland", Game.Instance().GetCurrentLevelID());
+        Assert.Equal("Frontend", SceneManager.Instance().GetCurrentSceneID());
 
         // Back, then resume: the challenge in progress continues where it was.
         Svg.Tap("LevelSelect", "BackButton");
@@ -267,8 +271,10 @@ public class FrontEndTests : GameStart
         Host.Run(100);
         Assert.Equal(gameTime, PlayerProfile.Instance().GetGameTime());
 
+        // The uGUI HUD's main menu button leaves the home island.
         GameConfig.GameCheats.ENABLE_PROTOTYPE_MENU = true;
-        OpenMainMenu();
+        Phone.Press(HUD.Instance().transform.Find("MainMenuButton").gameObject);
+        WaitForMainMenu();
         Svg.Tap("MainMenu", "LoadPrototypeButton");
         RunUntil(() => MenuRoot.Instance().GetCurrentMenuName() == "LevelSelect", 10);
         Svg.Tap("LevelSelect", "Level0");
@@ -277,5 +283,6 @@ public class FrontEndTests : GameStart
         Assert.IsType<SceneControllerPrototypeIsland>(SceneManager.Instance().GetCurrentSceneController());
         Assert.Equal("calm", WeatherManager.Instance.GetCurrentConfigName());
         Assert.Empty(Object.FindObjectsOfType(typeof(Building)));
+        OpenMainMenu();
     }
 }

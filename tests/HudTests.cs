@@ -83,12 +83,15 @@ public class HudTests : ReturningPlayer
         Assert.Equal(Wrap(-90.0f + 360.0f * (hours - Mathf.Floor(hours))), Angle("MinuteHand"), 0.1);
         Assert.Equal(Wrap(CameraController.GetInstance().GetViewBearing()), Angle("Compass"), 0.1);
 
-        // The HUD's main menu button saves and goes back to the front end, which continues the
-        // challenge.
+        // The HUD's main menu button saves and goes back to the front end's main menu, where
+        // "resume" continues the challenge.
         Svg.Tap("HUD", "MainMenuButton");
         RunUntil(() => SceneManager.Instance().GetCurrentSceneID() == "Frontend", 300);
         Assert.True(File.Exists(Jet.Singleton<WorldObjectManager>.Instance().GetSavePathForCurrentLevel()));
+        FrontEndTests.WaitForMainMenu();
+        Svg.Tap("MainMenu", "ResumeChallengeButton");
         RunUntil(() => GameState() == "eIdle" && ChallengeNow() == ChallengeState.Normal, 1000);
+        Assert.Equal(day.GetCurrentDay(), Island().GetChallengeProgressData().GetCurrentDay());
         Assert.False(Game.Instance().IsStartingNewLevel());
         Assert.Equal(321, PlayerProfile.Instance().GetCoins());
     }
