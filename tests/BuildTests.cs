@@ -135,6 +135,20 @@ public abstract class TouchPlay : GameStart
     }
 
     /// <summary>
+    /// Ends day 1 as the player does once its time is out (the profile's clock moved on to
+    /// nightfall), pressing the popups that come, until day 2 has begun.
+    /// </summary>
+    protected static void StartDayTwo()
+    {
+        PlayerProfile.Instance().FastForwardTime(Island().GetChallengeProgressData().GetSecondsLeftToday() + 1);
+        UntilPressingPopups(() => HUD.Instance().endOfDayButton.activeInHierarchy, 300);
+        Click(HUD.Instance().endOfDayButton);
+        UntilPressingPopups(() => DaySummary.Instance() != null && Phone.CanTouch(DaySummary.Instance().continueButton.GetComponent<Button>()), 900);
+        Click(DaySummary.Instance().continueButton);
+        UntilPressingPopups(() => ChallengeNow() == ChallengeState.Normal && Island().GetChallengeProgressData().GetCurrentDay() == 2, 900);
+    }
+
+    /// <summary>
     /// Waits for a popup offering the option, then clicks it.
     /// </summary>
     protected static void AnswerPopup(string label)
@@ -821,6 +835,7 @@ public class BuildTests : TouchPlay
     void PlantFlowersThenRemoveThem()
     {
         StartPlaying();
+        StartDayTwo();
         Building flowers = PlantFlowers();
         Collect(flowers, 900);
         Assert.Equal(Building.BuildState.eBuildState_Idle, flowers.GetBuildState());
@@ -868,6 +883,7 @@ public class BuildTests : TouchPlay
     void CancelAFlowerBuildAndAGather()
     {
         StartPlaying();
+        StartDayTwo();
         PlayerProfile profile = PlayerProfile.Instance();
         int coins = profile.GetCoins();
         int berries = profile.GetResource("Berries");
@@ -899,8 +915,8 @@ public class BuildTests : TouchPlay
     }
 
     /// <summary>
-    /// Plants flowers from the SVG build menu's Foliage tab (the only list that has them) at
-    /// FlowerSpot with one villager. Returns them, being built.
+    /// Plants flowers, unlocked from day 2, from the SVG build menu's Foliage tab (the only list
+    /// that has them) at FlowerSpot with one villager. Returns them, being built.
     /// </summary>
     Building PlantFlowers()
     {

@@ -20,29 +20,28 @@ static class Phone
     /// </summary>
     public static void AssertCanTouch(UnityEngine.UI.Selectable control)
     {
-        for (int frame = 0; frame < 600 && Blocker(control) != null; ++frame)
+        for (int frame = 0; frame < 600 && !CanTouch(control); ++frame)
         {
             Host.Step();
         }
-        string blocker = Blocker(control);
-        Assert.True(blocker == null, (control == null ? "the control" : control.name) + " cannot be pressed: " + blocker);
+        Assert.True(CanTouch(control), (control == null ? "the control" : control.name) + " cannot be pressed: it is not shown, not interactable, or under a hidden or untouchable CanvasGroup");
     }
 
-    static string Blocker(UnityEngine.UI.Selectable control)
+    public static bool CanTouch(UnityEngine.UI.Selectable control)
     {
         if (control == null || !control.gameObject.activeInHierarchy || !control.interactable)
         {
-            return "it is not shown or not interactable";
+            return false;
         }
         for (UnityEngine.Transform up = control.transform; up != null; up = up.parent)
         {
             UnityEngine.CanvasGroup group = up.GetComponent<UnityEngine.CanvasGroup>();
             if (group != null && (group.alpha <= 0f || !group.blocksRaycasts))
             {
-                return "it is under a hidden or untouchable " + up.name;
+                return false;
             }
         }
-        return null;
+        return true;
     }
 
     public static void Press(UnityEngine.UI.Button button)
