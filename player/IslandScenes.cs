@@ -8,8 +8,8 @@ namespace Player
 {
     /// <summary>
     /// The front end and the island scenes, built from code. Each holds only what the scene
-    /// controllers and the world look up: the root "SceneRoot", the island's camera, its ground and
-    /// the boat that takes leaving villagers away.
+    /// controllers and the world look up: the root "SceneRoot", the island's camera, its ground,
+    /// its sea and birds, and the boat that takes leaving villagers away.
     /// </summary>
     public static class IslandScenes
     {
@@ -72,11 +72,24 @@ namespace Player
             cameraObject.AddComponent<ShadowCamera>();
             cameraObject.AddComponent<CameraWeatherEffects>();
 
+            // The ocean's camera, which takes the island camera's view each frame. That view is
+            // copied into its local rotation, so it stands beside the island camera, not on it.
+            Child(root, "GroundCamera", cameraObject.transform.position).AddComponent<Camera>().gameObject.AddComponent<GroundCamera>();
+
             // The sun, coloured and turned by the time of day.
             Child(root, "Directional Light", new Vector3(40f, 30f, -15f)).AddComponent<Light>().gameObject.AddComponent<TODSkyLight>();
 
             Ground(root, "Ground", new Vector3(40f, 0f, -15f), new Vector3(80f, 2f, 50f));
             Ground(root, "Ground_Forest", new Vector3(39f, 0f, 15f), new Vector3(18f, 2f, 10f));
+
+            // The sea: the cloth plane's waves, centred on the origin (where WorldUtils reads their
+            // heights), and the ocean beyond; the weather presets set both.
+            Child(root, "Water", Vector3.zero).AddComponent<MeshRenderer>().gameObject.AddComponent<ClothWaterPlane>();
+            Child(root, "Ocean", Vector3.zero).AddComponent<DRABETROOceanToolkit>();
+
+            // Two birds in view, drawn by the scene setup's billboard manager, flying off.
+            Child(root, "Bird", new Vector3(30f, 9f, -10f)).AddComponent<BillboardBird>().m_Texture = "Bird";
+            Child(root, "Bird", new Vector3(45f, 9f, 0f)).AddComponent<BillboardBird>().m_Texture = "Bird";
 
             BuildBoat(root);
         }

@@ -19,7 +19,11 @@ namespace Player
             // its own GameObject.
             GameObject appRoot = new GameObject("AppRoot");
             appRoot.AddComponent<Engine>();
-            appRoot.AddComponent<Game>();
+            // The island's textures, whose mip bias the LOD debug options set.
+            appRoot.AddComponent<Game>().m_EnvironmentTextures.AddRange(new[]
+            {
+                MenuScenes.Art<Texture2D>("Environment/Ground"), MenuScenes.Art<Texture2D>("Environment/Rocks"), MenuScenes.Art<Texture2D>("Environment/Trees")
+            });
             appRoot.AddComponent<SceneManager>();
             GameObject camera = new GameObject("Main Camera");
             camera.transform.SetParent(appRoot.transform, false);

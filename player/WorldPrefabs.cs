@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using Newtonsoft.Json.Linq;
@@ -19,6 +20,20 @@ namespace Player
 
         /// <summary>The columns of a building row (or of its LevelN) that name a look of the building.</summary>
         static readonly string[] s_AssetColumns = { "AssetPrefab", "UnderConstructionAsset", "DamagedPrefab" };
+
+        /// <summary>The looks of trees, which sway in the wind.</summary>
+        static readonly string[] s_TreeLooks = { "A_Forest_EntryPoint_10x10", "PalmTree" };
+
+        /// <summary>The animations AICharacter and PeopleManager play on a villager.</summary>
+        static readonly AnimationMappings.AnimationID[] s_VillagerAnimations =
+        {
+            AnimationMappings.AnimationID.Celebrate, AnimationMappings.AnimationID.Walk, AnimationMappings.AnimationID.Run,
+            AnimationMappings.AnimationID.Swim, AnimationMappings.AnimationID.Idle, AnimationMappings.AnimationID.Idle_Special,
+            AnimationMappings.AnimationID.Idle_Special2, AnimationMappings.AnimationID.Carry_Water, AnimationMappings.AnimationID.Carry_Wood,
+            AnimationMappings.AnimationID.Carry_Box, AnimationMappings.AnimationID.IdleWith_Water, AnimationMappings.AnimationID.IdleWith_Wood,
+            AnimationMappings.AnimationID.IdleWith_Box, AnimationMappings.AnimationID.Interact, AnimationMappings.AnimationID.Interact_WithHammer,
+            AnimationMappings.AnimationID.Interact_Build, AnimationMappings.AnimationID.Interact_Build2
+        };
 
         public static void Register()
         {
@@ -97,12 +112,29 @@ namespace Player
             foreach (JProperty row in characters.Properties())
             {
                 string path = (string)row.Value["AssetPrefab"];
-                Host.RegisterPrefab(path, () => new GameObject(Name(path)));
+                Host.RegisterPrefab(path, () => BuildCharacterLook(path));
             }
         }
 
         /// <summary>
-        /// Shared by every island: the billboard manager (rain splashes) with the texture page
+        /// A villager's look: its animation, with a blank clip for each animation villagers play.
+        /// </summary>
+        static GameObject BuildCharacterLook(string path)
+        {
+            GameObject look = new GameObject(Name(path));
+            look.AddComponent<SkinnedCharacterAnimation>().m_Remaps = Array.ConvertAll(s_VillagerAnimations, id =>
+            {
+                // As Unity's serializer does, through the remap's private constructor.
+                SkinnedCharacterAnimation.AnimationRemap remap = (SkinnedCharacterAnimation.AnimationRemap)Activator.CreateInstance(typeof(SkinnedCharacterAnimation.AnimationRemap), true);
+                remap.m_RemapID = id;
+                remap.m_SkinnedAnimationClip = new AnimationClip();
+                return remap;
+            });
+            return look;
+        }
+
+        /// <summary>
+        /// Shared by every island: the billboard manager (rain splashes, birds) with the texture page
         /// that maps its images.
         /// </summary>
         static GameObject BuildSceneSetup()
@@ -159,7 +191,8 @@ namespace Player
 
         /// <summary>
         /// A look of a building: its renderer (tinted while unplaced or damaged), the box it is
-        /// tapped by, and the effect child its building shows while it is active.
+        /// tapped by, and the effect child its building shows while it is active (the spring's
+        /// flowing water, the campfire's bursts of particles). A tree's look sways.
         /// </summary>
         static GameObject BuildBuildingAsset(string path, Vector3 size)
         {
@@ -171,8 +204,50 @@ namespace Player
 
             GameObject effect = new GameObject("Effect");
             effect.transform.parent = asset.transform;
-            effect.AddComponent<ActiveEffect>();
+            if (asset.name == "Spring")
+            {
+                SpringEffect spring = effect.AddComponent<SpringEffect>();
+                spring.water = Node("Water", effect.transform).gameObject;
+                spring.water.AddComponent<MeshRenderer>();
+                spring.waterSplash = Node("Splash", effect.transform).gameObject.AddComponent<ParticleSystem>();
+            }
+            else if (asset.name == "CampFire")
+            {
+                ActiveParticleEffect fire = effect.AddComponent<ActiveParticleEffect>();
+                fire.particleEffect = Effect("Sparks");
+                fire.startRangeMin = 0.5f;
+                fire.startRangeMax = 2f;
+                fire.nextDelayRangeMin = 3f;
+                fire.nextDelayRangeMax = 6f;
+            }
+            else
+            {
+                effect.AddComponent<ActiveEffect>();
+            }
+
+            if (Array.IndexOf(s_TreeLooks, asset.name) >= 0)
+            {
+                // Each trunk node stands on the one below; the branches spread from the top.
+                SwayingTree tree = asset.AddComponent<SwayingTree>();
+                Transform top = asset.transform;
+                for (int i = 0; i < 3; ++i)
+                {
+                    top = Node("Trunk" + i, top);
+                    top.localPosition = new Vector3(0f, 1.5f, 0f);
+                    tree.m_TrunkNodes.Add(top);
+                }
+                tree.m_BranchNodes.Add(Node("Branch0", top));
+                tree.m_BranchNodes.Add(Node("Branch1", top));
+            }
             return asset;
+        }
+
+        static Transform Node(string name, Transform parent)
+        {
+            Transform node = new GameObject(name).transform;
+            node.parent = parent;
+            node.localPosition = Vector3.zero;
+            return node;
         }
 
         static JObject Table(string path)

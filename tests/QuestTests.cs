@@ -267,7 +267,7 @@ public abstract class IslandPlay : GameStart
         Click(DaySummary.Instance().continueButton);
         if (leaving)
         {
-            RunUntil(() => CurrentMenu() == "DaySummaryPopup", 60);
+            RunUntil(() => CurrentMenu() == "DaySummaryPopup" && DaySummaryPopup.Instance().IsVisible(), 60);
             PressOption(DaySummaryPopup.Instance(), "OK");
         }
         RunUntil(() => ChallengeNow() == ChallengeState.NewDay && ShownChallengePopup() != null, 1500);

@@ -23,8 +23,8 @@ public class StormTests : TaskPlay
         Assert.Equal(0f, Private<float>(ChallengeStateMachine.Instance(), "nextWeatherTime"));
         EndTheDay();
 
-        // Day 3's row: a calm of 120 to 240 s, then a storm of 30 to 60 s taking 1% of each
-        // building's HP a second.
+        // Day 3's row: a calm of 120 to 240 s, then a storm of 30 to 60 s (after the 4 s it builds
+        // up) taking 1% of each building's HP a second.
         Assert.InRange(Private<float>(ChallengeStateMachine.Instance(), "nextWeatherTime"), 120f, 240f);
         Building shelter = Find("Shelter");
         Building forest = Find("A_Forest_EntryPoint_10x10");
@@ -36,7 +36,7 @@ public class StormTests : TaskPlay
         Assert.InRange(shelter.GetHP(), 89f, 91f);
         RunUntil(() => !ChallengeStateMachine.Instance().IsStormActive(), 30 * 61);
         float hp = shelter.GetHP();
-        Assert.InRange(hp, 39f, 71f);
+        Assert.InRange(hp, 35f, 71f);
         Assert.Equal(hp, Find("CampFire").GetHP());
         Assert.True(forest.IsInvicible());
         Assert.Null(Private<HealthBar>(forest, "m_HealthBar"));

@@ -307,8 +307,9 @@ public class TaskTests : TaskPlay
         Assert.Equal("HUD", MenuSystem.Instance().GetCurrentMenuName());
         Assert.All(team, p => Assert.Same(forest, p.GetAllocatedBuilding()));
 
-        // The harvest waits for the team to walk there, then takes its five seconds.
+        // The harvest waits for the team to walk there and chop, then takes its five seconds.
         int started = PlayerProfile.Instance().GetGameTime();
+        RunUntil(() => team.All(p => p.GetAICharacter().GetCurrentAnimationMapping() == AnimationMappings.AnimationID.Interact_Build2), 1200);
         RunUntil(() => forest.HasHarvestAction(), 1200);
         Assert.True(PlayerProfile.Instance().GetGameTime() - started >= 5);
         Assert.Equal(5, PlayerProfile.Instance().GetResource("Wood"));
@@ -479,6 +480,8 @@ public class TaskTests : TaskPlay
         Assert.Equal("30s", Timer(bar));
         Assert.Equal(0.5f, Private<float>(bar, "m_BaseOpacity"));
         RunUntil(() => Private<float>(bar, "m_BaseOpacity") == 1f, 900);
+        SpringEffect flow = spring.GetComponentInChildren<SpringEffect>();
+        Assert.True(flow.water.activeInHierarchy && flow.waterSplash.isPlaying);
         RunUntil(() => Timer(bar) == "10s", 900);
         Assert.Null(Private<HarvestButton>(spring, "m_HarvestButton"));
 

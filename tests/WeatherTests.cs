@@ -4,8 +4,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J24: the weather of each day (its presets and the storm cycle with its sounds) and the light
-/// of the time of day.
+/// J24: the weather of each day (its presets, the trees and the water they move, and the storm
+/// cycle with its sounds) and the light of the time of day.
 /// </summary>
 public class WeatherTests : IslandSession
 {
@@ -17,6 +17,25 @@ public class WeatherTests : IslandSession
     static float TreeSwaySpeed()
     {
         return (float)SwayingTreeManager.Instance.Serialize()["s_GlobalSwaySpeed"];
+    }
+
+    /// <summary>
+    /// The most the trees' tops lean over a second, in degrees.
+    /// </summary>
+    static float Sway()
+    {
+        float most = 0f;
+        for (int frame = 0; frame < 30; ++frame)
+        {
+            Host.Step();
+            most = Object.FindObjectsOfType(typeof(SwayingTree)).Cast<SwayingTree>().Select(tree => Quaternion.Angle(Quaternion.identity, tree.m_TrunkNodes.Last().localRotation)).Append(most).Max();
+        }
+        return most;
+    }
+
+    static float Water(string system, string key)
+    {
+        return (float)WeatherManager.Instance.Serialize()[system][key];
     }
 
     static bool Playing(string sound)
@@ -56,6 +75,9 @@ public class WeatherTests : IslandSession
         Assert.Equal(new[] { 0.30f, 0.265f, 0.325f }, new[] { ambient.r, ambient.g, ambient.b }, new ToleranceComparer());
         Light sun = GameObject.Find("Directional Light").GetComponent<Light>();
         Assert.Equal(0.35f, sun.intensity, 3);
+        float calm = Sway();
+        Assert.Equal(0.1f, Water("ClothWaterPlane", "s_TimeScale"));
+        Assert.Equal(0.5f, Water("DRABETROOceanToolkit", "WaveScale0"));
 
         EndTheDay(true);
         EndTheDay(false);
@@ -67,6 +89,9 @@ public class WeatherTests : IslandSession
         Assert.Equal(new[] { "Storm(Clone)" }, CameraEffects());
         Assert.Equal(3f, TreeSwaySpeed());
         Assert.True(Played("Ambient/RainIn"));
+        Assert.True(Sway() > calm);
+        Assert.Equal(0.3f, Water("ClothWaterPlane", "s_TimeScale"));
+        Assert.Equal(1.5f, Water("DRABETROOceanToolkit", "WaveScale0"));
 
         PassTimeUntil(() => WeatherManager.Instance.GetCurrentConfigName() == "stormrain", 10);
         Assert.Equal(new[] { "Rain(Clone)", "Storm(Clone)" }, CameraEffects());

@@ -638,8 +638,9 @@ namespace StandIn
         // The frame --------------------------------------------------------------------------
 
         /// <summary>
-        /// Scene loads queued last frame, Start, Update, coroutines, LateUpdate, OnGUI, end-of-frame
-        /// coroutines, destroys, then the clock steps.
+        /// Scene loads queued last frame, Start, Update, Start of the behaviours made in Update (as
+        /// Unity runs it before LateUpdate), coroutines, LateUpdate, OnGUI, end-of-frame coroutines,
+        /// destroys, then the clock steps.
         /// </summary>
         internal static void Step()
         {
@@ -650,6 +651,7 @@ namespace StandIn
             RunSceneOps();
             RunStarts();
             Broadcast(0);
+            RunStarts();
             Scheduler.RunFrame();
             Broadcast(1);
             Broadcast(2);

@@ -1,17 +1,20 @@
-// Stand-in for UnityEngine's Animation, AnimationClip, AnimationState, Animator and PlayMode (Unity is not in this build): clips and speeds kept, nothing plays.
+// Stand-in for UnityEngine's Animation, AnimationClip, AnimationState, Animator and PlayMode (Unity is not in this build): clips and speeds kept; a played clip runs for its length, nothing is drawn.
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     /// <summary>
-    /// Legacy animation player. Clips are kept by name with their states; nothing plays, so
-    /// isPlaying is always false (a requested clip counts as finished at once).
+    /// Legacy animation player. Clips are kept by name with their states; Play runs one clip once
+    /// (Unity's default wrap mode) from its start, at its state's speed, until its length has
+    /// passed; isPlaying holds meanwhile.
     /// </summary>
     public sealed class Animation : Behaviour, IEnumerable
     {
         // Made on first use, so a clone never shares its prefab's table.
         Dictionary<string, AnimationState> m_States;
+        AnimationState m_Playing;
+        float m_Time;
 
         Dictionary<string, AnimationState> States()
         {
@@ -26,7 +29,7 @@ namespace UnityEngine
 
         public bool isPlaying
         {
-            get { return false; }
+            get { return m_Playing != null; }
         }
 
         /// <summary>
@@ -53,11 +56,30 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// True if a clip has this name; it is not actually played.
+        /// Stops the others and plays the clip with this name; one already playing goes on without
+        /// a rewind, as in Unity. False if no clip has this name.
         /// </summary>
         public bool Play(string animation, PlayMode mode)
         {
-            return this[animation] != null;
+            AnimationState state = this[animation];
+            if (state != null && state != m_Playing)
+            {
+                m_Playing = state;
+                m_Time = 0f;
+            }
+            return state != null;
+        }
+
+        void Update()
+        {
+            if (m_Playing != null)
+            {
+                m_Time += Time.deltaTime * m_Playing.speed;
+                if (m_Time >= m_Playing.m_Clip.m_Length)
+                {
+                    m_Playing = null;
+                }
+            }
         }
 
         public IEnumerator GetEnumerator()
@@ -67,10 +89,12 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// An animation's keyframes (none here).
+    /// An animation's keyframes (none here); a blank clip lasts a second.
     /// </summary>
     public sealed class AnimationClip : Object
     {
+        internal float m_Length = 1f;
+
         public AnimationClip()
         {
         }
