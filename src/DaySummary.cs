@@ -337,6 +337,7 @@ public class DaySummary : MenuScreen
 			SceneControllerChallengeIsland scene = SceneManager.Instance().GetCurrentSceneController() as SceneControllerChallengeIsland;
 			if( scene != null )
 			{
+				HUD.Instance().ResetSummary();
 				scene.Reset();
 			}
 			MenuSystem.Instance().Back();

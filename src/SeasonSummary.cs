@@ -269,6 +269,7 @@ public class SeasonSummary : MenuScreen
       // Autosave is requested before the island moves to the new season.
       island.RequestAutoSave();
       AudioManager.Instance().PlaySFX("EndOfSeason");
+      HUD.Instance().ResetSummary();
       island.StartNewSeason();
     }
   }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Jet.Menus;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -124,14 +123,13 @@ public class DayCycleTests : IslandPlay
     {
         StartPastTheTutorial();
         MenuRoot menus = MenuRoot.Instance();
-        menus.GetMenuVars().MenuEvent = (int)MenuLayer.MENU_EVENT.MENU_EVENT_OPEN_END_OF_DAY;
-        Host.Run(2);
+        Svg.Tap("HUD", "EndOfDayButton");
         Assert.Equal("HUD", menus.GetCurrentMenuName());
 
         RunOutTheDay();
-        menus.GetMenuVars().MenuEvent = (int)MenuLayer.MENU_EVENT.MENU_EVENT_OPEN_END_OF_DAY;
+        Svg.Tap("HUD", "EndOfDayButton");
         RunUntil(() => menus.GetCurrentMenuName() == "DaySummary" && !menus.IsChangingMenu(), 120);
-        menus.GetMenuVars().MenuEvent = MenuLayer.EVENT_CONFIRM;
+        Svg.Tap("DaySummary", "ConfirmButton");
         RunUntil(() => Today().GetCurrentDay() == 2, 120);
         Assert.Equal("HUD", menus.GetCurrentMenuName());
 
@@ -143,12 +141,12 @@ public class DayCycleTests : IslandPlay
             StartNextDay();
         }
         RunOutTheDay();
-        menus.GetMenuVars().MenuEvent = (int)MenuLayer.MENU_EVENT.MENU_EVENT_OPEN_END_OF_DAY;
+        Svg.Tap("HUD", "EndOfDayButton");
         RunUntil(() => menus.GetCurrentMenuName() == "DaySummary" && !menus.IsChangingMenu(), 120);
-        menus.GetMenuVars().MenuEvent = MenuLayer.EVENT_CONFIRM;
+        Svg.Tap("DaySummary", "ConfirmButton");
         RunUntil(() => menus.GetCurrentMenuName() == "ChallengeSummary" && !menus.IsChangingMenu(), 120);
         Assert.Equal(5, Today().GetCurrentDay());
-        menus.GetMenuVars().MenuEvent = MenuLayer.EVENT_CONFIRM;
+        Svg.Tap("ChallengeSummary", "ConfirmButton");
         FrontEndTests.WaitForMainMenu();
         Svg.Tap("MainMenu", "NewChallengeButton");
         RunUntil(() => menus.GetCurrentMenuName() == "LevelSelect", 10);
@@ -263,6 +261,9 @@ public class DayCycleTests : IslandPlay
         Assert.Equal(100, Profile.GetCoins());
         Assert.Equal(20, People().Count);
         Assert.True(People().TrueForAll(x => x.GetSkillLevel("Morale") == 10));
+
+        // Its first day ends as any other, at the HUD's end-of-day button.
+        OpenDaySummary();
     }
 
     [Fact]
@@ -306,6 +307,8 @@ public class DayCycleTests : IslandPlay
 
         // Those who left come back as newcomers; everyone starts with full morale.
         Assert.True(People().TrueForAll(x => !x.IsDead() && x.GetSkillLevel("Morale") == 10));
+        RunOutTheDay();
+        RunUntil(() => HUD.Instance().endOfDayButton.activeInHierarchy, 60);
 
         // Settings' history lists it.
         Click(GameObject.Find("SettingsButton"));
