@@ -440,7 +440,7 @@ public class TaskTests : TaskPlay
         Assert.True(bench.IsNotBeingBuilt());
         Assert.Equal("CraftMenu", MenuSystem.Instance().GetCurrentMenuName());
         CraftMenuItem rope = Object.FindObjectsOfType(typeof(CraftMenuItem)).Cast<CraftMenuItem>().First(i => i.gameObject.activeInHierarchy && i.label.text == "Rope");
-        rope.OnClick();
+        Phone.Press(rope.GetComponent<Button>());
         Host.Run(10);
         Assert.Equal("TaskAssignMenu", MenuSystem.Instance().GetCurrentMenuName());
         Assert.Equal("1x Rope", Menu().taskLabel.text);
@@ -565,7 +565,7 @@ public class TaskTests : TaskPlay
         RunUntil(() => MenuSystem.Instance().GetCurrentMenuName() == "QuestMenu", 60);
         Host.Run(30);
         ChallengeMenuItem water = Object.FindObjectsOfType(typeof(ChallengeMenuItem)).Cast<ChallengeMenuItem>().Single(i => i.gameObject.activeInHierarchy && i.label.text == "WATER FOR ALL");
-        water.OnClick();
+        Phone.Press(water.GetComponent<Button>());
         RunUntilPopup();
         ReadPopups();
         RunUntil(() => MenuSystem.Instance().GetCurrentMenuName() == "TaskAssignMenu", 300);
