@@ -162,6 +162,7 @@ public class SettingsTests : ReturningPlayer
     [Fact]
     public void RemindersAreScheduledWhileTheGameIsAwayUnlessTurnedOff()
     {
+        RunIsolated(nameof(PastTheTutorial));
         RunIsolated(nameof(Reminders));
     }
 
@@ -174,7 +175,7 @@ public class SettingsTests : ReturningPlayer
         Assert.Contains("Notifications cancelled", back);
 
         // The settings' notification switch, off.
-        ((Settings)MenuSystem.Instance().menuEntries.Find(screen => screen.name == "Settings")).NotifyChanged(false);
+        Press(OpenSettings().notifyToggle);
         away = Log(() => Host.Pause(true));
         Assert.DoesNotContain("scheduled", away);
     }

@@ -241,7 +241,7 @@ public class TutorialTests : IslandSession
         Assert.Equal("HUD", MenuSystem.Instance().GetCurrentMenuName());
         Press("OK");
         RunUntil(() => MenuSystem.Instance().GetCurrentMenuName() == "Build", 60);
-        BuildMenu.Instance().Close();
+        Click(BuildMenu.Instance().transform.Find("CloseButton").gameObject);
         Host.Run(30);
 
         Click(HUD.Instance().buildButton);
