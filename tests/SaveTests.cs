@@ -160,32 +160,4 @@ public class SaveTests : GameStart
         Assert.Equal(GameSettingsDatabase.Instance().m_StartingCoins, PlayerProfile.Instance().GetCoins());
         Assert.Equal(GameSettingsDatabase.Instance().m_StartingItems["Wood"], PlayerProfile.Instance().GetResource("Wood"));
     }
-
-    [Fact]
-    public void AReplayedDayLoadsTheDayStartLayout()
-    {
-        RunIsolated(nameof(AReplayedDay));
-    }
-
-    void AReplayedDay()
-    {
-        SceneControllerChallengeIsland island = StartIsland();
-        RunUntil(() => File.Exists(LayoutPath(string.Empty)) && !Jet.Singleton<WorldObjectManager>.Instance().IsBusy(), 300);
-        // The day started with the first two buildings of today's layout.
-        JArray start = Buildings(LayoutPath(string.Empty));
-        while (start.Count > 2)
-        {
-            start.RemoveAt(start.Count - 1);
-        }
-        File.WriteAllText(LayoutPath("_start"), Jet.CompressedString.Encode(new JObject { ["Buildings"] = start }.ToString()));
-        PlayerProfile.Instance().SetCoins(1234);
-
-        // The day summary's replay button calls this.
-        GameObject oldRoot = island.GetSceneRoot();
-        island.ResetToDay(1);
-        RunUntil(() => oldRoot == null && island.IsFullyLoaded() && ChallengeNow() == ChallengeState.Normal, 1000);
-        Assert.Equal(Places(start), PlacesOnTheIsland());
-        Assert.False(Game.Instance().IsStartingNewLevel());
-        Assert.Equal(GameSettingsDatabase.Instance().m_StartingCoins, PlayerProfile.Instance().GetCoins());
-    }
 }

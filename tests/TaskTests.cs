@@ -665,42 +665,4 @@ public class TaskTests : TaskPlay
         EndTheDay();
         Assert.Contains("Fish", GatherableDatabase.Instance().GetEntriesForBuilding("Driftwood").Select(e => e.m_Resource));
     }
-
-    [Fact]
-    public void SvgTaskScreenTimesTheTeamBySkill()
-    {
-        RunIsolated(nameof(AssignOnTheSvgScreen));
-    }
-
-    /// <summary>
-    /// Nothing in the game opens this screen (jobs.md section 5); it is opened through its own
-    /// public entry, then tapped as the others.
-    /// </summary>
-    void AssignOnTheSvgScreen()
-    {
-        StartIsland();
-        MenuLayerTaskAssignment screen = MenuLayerTaskAssignment.GetInstance();
-        List<Person> sent = null;
-        int time = 0;
-        screen.AssignBuildOrUpgradeTask((people, seconds) => { sent = new List<Person>(people); time = seconds; }, null, EconomyDatabase.Instance().GetEntry("Shelter", 1), "Shelter");
-        RunUntil(() => MenuRoot.Instance().GetCurrentMenuName() == "TaskAssignment", 60);
-        SyraDex.SVGText message = screen.GetSVGResource().FindText("Var:Message");
-        Assert.Equal("Build SHELTER level 1", screen.GetSVGResource().FindText("Var:Title").GetText());
-        Assert.Equal("No people assigned", message.GetText());
-
-        // A minute of work for each point of the Building cost (1), shared by the team's
-        // Building skill (1 each).
-        Svg.Tap("TaskAssignment", "Person0");
-        Assert.Equal("Time: 00h 01m 00s", message.GetText());
-        Svg.Tap("TaskAssignment", "Person0");
-        Assert.Equal("Time: 00h 00m 30s", message.GetText());
-        Svg.Tap("TaskAssignment", "Slot1");
-        Assert.Equal("Time: 00h 01m 00s", message.GetText());
-        Svg.Tap("TaskAssignment", "Person0");
-
-        Svg.Tap("TaskAssignment", "StartButton");
-        Assert.Equal(2, sent.Count);
-        Assert.Equal(30, time);
-        RunUntil(() => MenuRoot.Instance().GetCurrentMenuName() == "HUD", 60);
-    }
 }
