@@ -216,7 +216,7 @@ public class AICharacter : MonoBehaviour
 
         if ( m_Travelling )
         {
-            if ( ( lastPos - transform.position ).magnitude <= 0.1f )
+            if ( ( lastPos - transform.position ).magnitude <= 0.1f * Time.deltaTime )
             {
                 m_StuckFrames++;
             }
@@ -228,6 +228,7 @@ public class AICharacter : MonoBehaviour
             if ( m_StuckFrames >= 10 && m_NavMeshAgent.isOnNavMesh)
             {
                 m_NavMeshAgent.SetDestination( m_NavMeshAgent.destination );
+                m_StuckFrames = 0;
             }
 
             lastPos = transform.position;
