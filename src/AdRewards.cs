@@ -161,13 +161,15 @@ public class AdRewards : MonoBehaviour {
 
 	/// <summary>
 	/// This can be reached twice for one ad, once from AdFinished and once from a currency
-	/// response, so the callback may run more than once.
+	/// response, so the callback is cleared before it runs and runs only once.
 	/// </summary>
 	private void ResumeGame(bool reward)
 	{
 		if(adShownEvent != null)
 		{
-			adShownEvent(reward);
+			UnityAction<bool> callback = adShownEvent;
+			adShownEvent = null;
+			callback(reward);
 		}
 		gamePaused = false;
 		PlayerProfile.Instance().PauseGameTime(false);
