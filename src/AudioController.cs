@@ -192,6 +192,7 @@ public class AudioController : MonoBehaviour
             case ("CampFire"):
                 AudioManager.Instance().StopSFX(fireCrackle);
                 break;
+            case ("spring"):
             case ("Spring"):
                 if(!b.IsPerformingTask())
                 { AudioManager.Instance().StopSFX("Ambient/" + waterGlug); }
@@ -213,9 +214,9 @@ public class AudioController : MonoBehaviour
                 AudioManager.Instance().StopSFX("Ambient/" + turkeyGobble);
                 if (!b.IsPerformingTask())
                 {
-                    // This passes a new iterator instance, so it does not stop the running turkey
-                    // loop; clearing turkeyLoop makes the loop exit after its next wait.
-                    StopCoroutine(AmbientTurkey());
+                    // Stops the running turkey loop by name; clearing turkeyLoop lets a new one
+                    // start.
+                    StopCoroutine("AmbientTurkey");
                     turkeyLoop = false;
                 }
                 break;
@@ -300,7 +301,7 @@ public class AudioController : MonoBehaviour
 
                 if(!turkeyLoop)
                 {
-                    StartCoroutine(AmbientTurkey());
+                    StartCoroutine("AmbientTurkey");
                 }
 
                 break;
@@ -345,13 +346,14 @@ public class AudioController : MonoBehaviour
 
             case ("ForestTurkey"):
                 AudioManager.Instance().StopSFX("Ambient/" + turkeyGobble);
-                StopCoroutine(AmbientTurkey());
+                StopCoroutine("AmbientTurkey");
                 turkeyLoop = false;
                 break;
 
             case ("A_Forest_EntryPoint_10x10"):
                 AudioManager.Instance().StopSFX("Ambient/" + chopWood);
                 break;
+            case ("spring"):
             case ("Spring"):
                 AudioManager.Instance().StopSFX("Ambient/" + waterGlug);
                 break;
@@ -441,8 +443,7 @@ public class AudioController : MonoBehaviour
             AudioManager.Instance().PlaySFX("Ambient/" + turkeyGobble, 0.3f, false);
             yield return new WaitForSeconds(UnityEngine.Random.Range(5f, 15f));
 
-            // Checked after each wait so clearing turkeyLoop stops the loop even though
-            // StopCoroutine misses it.
+            // Checked after each wait so clearing turkeyLoop also stops the loop.
             if(!turkeyLoop)
             {
                 break;
