@@ -285,6 +285,11 @@ public class BillboadManager : MonoBehaviour {
         s_BillboadManager = null;
     }
 
+    void OnDisable() {
+        // Deactivation stops running coroutines, so let Update start a fresh rebuild.
+        m_Coroutine = null;
+    }
+
 	/// <summary>
 	/// Iterates backwards so non-looping billboards can be removed in place; yields every 500
 	/// entries to spread the work over frames.
@@ -416,7 +421,9 @@ public class BillboadManager : MonoBehaviour {
             m_Coroutine = StartCoroutine(UpdateRoutine());
         }
 
-        Graphics.DrawMesh(m_Mesh, transform.localToWorldMatrix, m_mat, gameObject.layer);
+        if(m_Mesh != null) {
+            Graphics.DrawMesh(m_Mesh, transform.localToWorldMatrix, m_mat, gameObject.layer);
+        }
     }
 
     IEnumerator UpdateRoutine() {
