@@ -83,7 +83,7 @@ public class BundleLoader : MonoBehaviour
             yield return StartCoroutine(request);
         }
 
-        Debug.Log(request.GetError());
+        if (request != null) Debug.Log(request.GetError());
         // A null request or one with an error ends loading without setting Loaded.
         noManifest = request == null || !string.IsNullOrEmpty(request.GetError());
         while (!AssetBundleManager.Initialized)
@@ -97,6 +97,7 @@ public class BundleLoader : MonoBehaviour
         }
 
         yield return GetAssetBundles();
+        if (assetBundles == null) yield break;
 
         // Bundles load one at a time; the first error stops loading and Loaded stays false.
         if (assetBundles != null)
