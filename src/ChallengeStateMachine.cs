@@ -155,10 +155,17 @@ public class ChallengeStateMachine : MonoBehaviour
                 // UpdateState still reads the current day on every frame and replaces this value.
                 todaysWeather = WeatherEventDatabase.Instance().GetDaysWeather(PlayerProfile.Instance().GetCurrentChallengeData().GetCurrentDay() + 1);
 
+                if (stormActive) {
+                    stormActive = false;
+                    startingWeather = false;
+                    EventManager.Instance().TriggerEvent("WeatherChanged", startingWeather);
+                }
+
                 // A day with damage starts calm. The first storm waits a random gap between
                 // m_MinTimeBetweenEvent and m_MaxTimeBetweenEvent. minBetween and maxBetween then
                 // bound each storm's length.
                 if (todaysWeather.m_DamageDone > 0) {
+                    StartWeather("calm");
                     minBetween = todaysWeather.m_MinDuration;
                     maxBetween = todaysWeather.m_MaxDuration;
                     weatherEventTime = 0;

@@ -69,5 +69,11 @@ public class StormTests : TaskPlay
         Tap(shelter.transform.position);
         Host.Run(3);
         Assert.DoesNotContain("REPAIR", Context());
+
+        // A storm still blowing at the day's end is over when the next day starts calm.
+        RunUntil(() => ChallengeStateMachine.Instance().IsStormActive(), 30 * 241);
+        EndTheDay();
+        Assert.False(ChallengeStateMachine.Instance().IsStormActive());
+        Assert.Equal("calm", WeatherManager.Instance.GetCurrentConfigName());
     }
 }
