@@ -184,7 +184,7 @@ public class CharacterMenu : MonoBehaviour
 		remaining = allPeople.FindAll( x => x.m_IsDead == false );
 
         characterButton.SetActive( false );
-        ShowCharacter( selectedCharacter );
+        ShowCharacter( remaining.Contains( selectedCharacter ) ? selectedCharacter : null );
     }
 
 

@@ -346,6 +346,14 @@ public class DayCycleTests : IslandPlay
         Profile.FastForwardTime(Today().GetSecondsLeftToday() - 30);
         Building forest = StartWoodHarvest(People()[1]);
         Click(AcceleratePopup.Instance().cancel);
+        // A tap on the second person, at work in the forest, picks their card.
+        RunUntil(() => (People()[1].GetAICharacter().transform.position - forest.transform.position).magnitude < 6f, 600);
+        Host.Input.MousePosition = CameraController.GetInstance().GetCamera().WorldToScreenPoint(People()[1].GetAICharacter().transform.position + new Vector3(0f, 0.9f, 0f));
+        Host.Input.SetMouseButton(0, true);
+        Host.Step();
+        Host.Input.SetMouseButton(0, false);
+        Host.Step();
+        Assert.Equal(People()[1].Name, CharacterMenu.Instance().buttonName.text);
 
         // Day 3 ends at 4.3: a 10 % chance each to leave. The device's numbers are seeded so the
         // first two people go.
@@ -398,5 +406,14 @@ public class DayCycleTests : IslandPlay
         Assert.False(forest.HasInProgressSpecialAction());
         Assert.Null(gone.GetAllocatedBuilding());
         Assert.False(kept.IsDead());
+
+        // The card picked before the boat opens on the first one left, who can be renamed.
+        CharacterMenu menu = CharacterMenu.Instance();
+        Click(menu.characterButton);
+        Assert.Equal(kept.Name, menu.nameLabel.text);
+        Click(menu.contentAnchor.transform.Find("EditButton").gameObject);
+        menu.nameInput.text = "Robinson";
+        menu.nameInput.onEndEdit.Invoke(menu.nameInput.text);
+        Assert.Equal("Robinson", kept.Name);
     }
 }
