@@ -464,8 +464,8 @@ public class ClothWaterPlane : MonoBehaviour
                     D = m_VertsWide - 1;
 
                 Vector3 P = currentState.m_verts[(u * m_VertsWide) + v];
-                Vector3 U = currentState.m_verts[(A * m_VertsWide) + C];
-                Vector3 V = currentState.m_verts[(B * m_VertsWide) + D];
+                Vector3 U = currentState.m_verts[(A * m_VertsWide) + v];
+                Vector3 V = currentState.m_verts[(u * m_VertsWide) + D];
 
                 dirA = P - U;
                 dirB = P - V;
