@@ -30,7 +30,7 @@ public class DebugTools : MonoBehaviour
     static string s_RenderStats = string.Empty;
 
     /// <summary>
-    /// Text accumulates until the next OnGUI, which clears it. Callers must add it every frame and
+    /// Text accumulates until the next Repaint pass of OnGUI, which clears it. Callers must add it every frame and
     /// include their own newlines.
     /// </summary>
     public void AddDebugText(string text)
@@ -125,8 +125,11 @@ public class DebugTools : MonoBehaviour
             GUI.Label(m_TextBounds, text);
         }
 
-        // Cleared on every OnGUI call, including Layout and Repaint events, so text added after
-        // the first call of a frame is not shown.
-        s_DebugText = string.Empty;
+        // Cleared only after the Repaint event has drawn it, so the Layout pass does not discard
+        // text before it is shown.
+        if (Event.current.type == EventType.Repaint)
+        {
+            s_DebugText = string.Empty;
+        }
     }
 }

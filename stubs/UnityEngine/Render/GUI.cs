@@ -45,6 +45,30 @@ namespace UnityEngine
     }
 
     /// <summary>
+    /// The GUI event OnGUI is handling. The stand-in calls OnGUI once a frame, as the pass that
+    /// draws, so the current event is always a repaint.
+    /// </summary>
+    public class Event
+    {
+        static Event s_Current = new Event();
+
+        public static Event current
+        {
+            get { return s_Current; }
+        }
+
+        public EventType type
+        {
+            get { return EventType.Repaint; }
+        }
+    }
+
+    public enum EventType
+    {
+        Repaint = 7,
+    }
+
+    /// <summary>
     /// The styles the GUI draws with.
     /// </summary>
     public sealed class GUISkin : ScriptableObject
