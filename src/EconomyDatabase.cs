@@ -118,6 +118,7 @@ public class EconomyLevelData
 	{
 		m_Id = entry.GetString("ID");
 		m_Type = entry.GetString("BuildingType");
+		m_Level = entry.GetInteger("Level", 1);
 		
 		m_StorageSpace = entry.GetInteger("StorageSpace", 0);
 		// Coin cost is read from the CostEnergy column.
