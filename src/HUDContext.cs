@@ -79,6 +79,7 @@ public class CharacterMenuItem
         else
         {
             m_CharacterSkillIcon.SetVisible(true);
+            m_CharacterLevel.SetVisible(true);
             SkillDatabase.Instance().SetIcon(m_CharacterSkillIcon, skillToShow);
             m_CharacterLevel.SetText(person.GetSkillLevel(skillToShow).ToString());
         }
