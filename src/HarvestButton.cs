@@ -53,6 +53,7 @@ public class HarvestButton : MenuLayerInWorldUI.IInWorldUIElement
         // Reset runs after the icon is set and clears any release state, so the button fades in
         // from zero.
         healthBar.Reset();
+        healthBar.SetProperties(position);
         healthBar.SetBuilding(building);
 
         return healthBar;
