@@ -97,10 +97,12 @@ public class MenuLayerGenericPopup : MenuLayerMessageBox
     }
 
     /// <summary>
-    /// Static, so a later QueuePopup or ForceShowPopup replaces the data of any popup already
-    /// shown.
+    /// Static, so a later ForceShowPopup replaces the data of any popup already shown; data given
+    /// to QueuePopup waits in a queue until its popup is entered.
     /// </summary>
     private static PopupData m_PopupData = null;
+    private static Queue<PopupData> m_QueuedPopupData = new Queue<PopupData>();
+    private static bool m_ForceShowPending = false;
 
     private SVGEntity m_LayoutOneButtons = null;
     private SVGEntity m_LayoutTwoButtons = null;
@@ -183,6 +185,15 @@ public class MenuLayerGenericPopup : MenuLayerMessageBox
     public override void EnterPage()
     {
         base.EnterPage();
+
+        if (m_ForceShowPending)
+        {
+            m_ForceShowPending = false;
+        }
+        else if (m_QueuedPopupData.Count > 0)
+        {
+            m_PopupData = m_QueuedPopupData.Dequeue();
+        }
 
         UpdatePopup();
     }
@@ -338,7 +349,7 @@ public class MenuLayerGenericPopup : MenuLayerMessageBox
     {
         // More than three options has no matching layout, so the count must stay under four.
         Jet.Debug.Assert(data.m_OptionLabels.Count < 4, "Too many options added");
-        m_PopupData = data;
+        m_QueuedPopupData.Enqueue(data);
 
         MenuRoot.Instance().QueuePopup("MenuLayerGenericPopup");
     }
@@ -350,6 +361,7 @@ public class MenuLayerGenericPopup : MenuLayerMessageBox
     {
         Jet.Debug.Assert(data.m_OptionLabels.Count < 4, "Too many options added");
         m_PopupData = data;
+        m_ForceShowPending = true;
 
         MenuRoot.Instance().ShowPopup("MenuLayerGenericPopup");
     }
