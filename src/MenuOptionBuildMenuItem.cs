@@ -89,6 +89,7 @@ public class MenuOptionBuildMenuItem : MenuOption {
 
 			JToken data = ObjectDatabase.Instance().GetBuildingData(databaseID);
 			if(data != null) {
+				m_Root.SetVisible(true);
 				SetRender(m_Image);
 				Texture2D render = GetBuildingRender(databaseID);
 			} else {
