@@ -207,6 +207,13 @@ public class MenuSystem : MonoBehaviour
 			if (currentScreen && !screen.popup)
 			{
 				currentScreen.Hide();
+
+				MenuScreen above = currentScreen;
+				for (int i = history.Count - 1; i >= 0 && above.popup; --i)
+				{
+					above = history[i];
+					above.Hide();
+				}
 			}
 
 			if (clearHistory)
@@ -256,6 +263,13 @@ public class MenuSystem : MonoBehaviour
 			if (!currentScreen.popup)
 			{
 				screen.Show();
+
+				MenuScreen below = screen;
+				for (int i = history.Count - 1; i >= 0 && below.popup; --i)
+				{
+					below = history[i];
+					below.Show();
+				}
 			}
 
 			currentScreen = screen;
