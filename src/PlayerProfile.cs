@@ -480,11 +480,11 @@ public class PlayerProfile : SaveGame
 			case Language.eBrazilianPortuguese:
                 DictionaryManager.Instance().GetDictionary().SetLanguage("pt_brazilian"); break;
 			case Language.eTurkish:
-                DictionaryManager.Instance().GetDictionary().SetLanguage("korean"); break;
+                DictionaryManager.Instance().GetDictionary().SetLanguage("turkish"); break;
 			case Language.eRussian:
                 DictionaryManager.Instance().GetDictionary().SetLanguage("russian"); break;
 			case Language.eArabic:
-                DictionaryManager.Instance().GetDictionary().SetLanguage("portuguese"); break;
+                DictionaryManager.Instance().GetDictionary().SetLanguage("arabic"); break;
             case Language.eNorwegian:
                 DictionaryManager.Instance().GetDictionary().SetLanguage("norwegian"); break;
             case Language.eDutch:

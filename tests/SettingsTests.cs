@@ -88,9 +88,11 @@ public class SettingsTests : ReturningPlayer
         Click(settings.flagButton);
         Assert.Equal(1.0f, settings.flags.GetComponent<CanvasGroup>().alpha);
         Assert.Equal(0.0f, settings.mainOptions.GetComponent<CanvasGroup>().alpha);
-        // Each pick marks its flag alone; Turkish shows Turkish.
+        // Each pick marks its flag alone; Turkish shows Turkish, Arabic Arabic.
         Click(settings.Flags[(int)PlayerProfile.Language.eTurkish].gameObject);
         Assert.Equal("Türkçe", DictionaryManager.GetPhraseFromDefultDictionary("LanguageTest"));
+        Click(settings.Flags[(int)PlayerProfile.Language.eArabic].gameObject);
+        Assert.Equal("العربية", DictionaryManager.GetPhraseFromDefultDictionary("LanguageTest"));
         Click(settings.Flags[(int)PlayerProfile.Language.eFrench].gameObject);
         Assert.Equal("french", settings.langIcon.sprite.name);
         Assert.Equal(new[] { settings.Flags[(int)PlayerProfile.Language.eFrench] }, settings.Flags.Where(flag => flag.transform.GetChild(0).gameObject.activeSelf));
