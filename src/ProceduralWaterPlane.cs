@@ -286,6 +286,7 @@ public class ProceduralWaterPlane : MonoBehaviour
 		if (m_Texture == null) 
 		{
 			m_Texture = Resources.Load<Texture2D> (GetTexturePath ());
+			GetComponent<Renderer> ().material.mainTexture = m_Texture;
 
 			if(m_Texture == null)
 			{
@@ -395,8 +396,8 @@ public class ProceduralWaterPlane : MonoBehaviour
 
 				Vector3 pos = m_verts [m_NumNormalsProcessed];
 
-				Vector3 vert1 = m_verts [ri * m_VertsWide + bi];
-				Vector3 vert2 = m_verts [ti * m_VertsWide + li];
+				Vector3 vert1 = m_verts [ri * m_VertsWide + z];
+				Vector3 vert2 = m_verts [x * m_VertsWide + li];
 
 				va = pos - vert1;
 				vb = pos - vert2;
