@@ -185,9 +185,11 @@ public class SceneManager : MonoBehaviour
 	public void LateUpdate()
 	{
 		if ( m_CurrentScene != null ) {
-			// No null check on the controller here, unlike Update and OnGUI, so every added scene
-			// needs a controller while it is current.
-			m_CurrentScene.m_Controller.LateProcess();;
+			// Same null check on the controller here as in Update and OnGUI, so a current scene
+			// may have no controller.
+			if ( m_CurrentScene.m_Controller != null ) {
+				m_CurrentScene.m_Controller.LateProcess();;
+			}
 		}
 	}
 
