@@ -112,7 +112,7 @@ public class SkinnedCharacterAnimation : MonoBehaviour
 
 	public string GetCurrentAnimation()
 	{
-		return m_Animation.clip.name;
+		return m_CurrentClipName;
 	}
 
 	public AnimationRemap GetCurrentRemap()
