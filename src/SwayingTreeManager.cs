@@ -313,9 +313,8 @@ public class SwayingTreeManager : MonoBehaviour
 
             float myVariance = Mathf.PerlinNoise(m_Timer * (GetSwayVariantSpeed()), tree.m_InstanceSwayOffeset) * (GetSwayVarianceRange());
             float trunkRotation = myVariance + GetGlobalSway();
-            // A tree with no trunk nodes gives zero here, making branch factorInfluence infinite
-            // or NaN.
-            float totalNodes = tree.m_TrunkNodes.Count;
+            // A tree with no trunk nodes uses one here, so branch factorInfluence stays finite.
+            float totalNodes = Mathf.Max(1f, tree.m_TrunkNodes.Count);
 
             // apply the node sway to the rotation but distribute it over each node
             // such that the bottom moves less than the top
