@@ -25,6 +25,10 @@ namespace SyraDex
         {
             SetSVGEntityType(SVGEntityType.SVGEntityType_Path);
 
+            m_TexCoord = new Vector2[2];
+            m_TexCoord[0] = new Vector2(0.0f, 0.0f);
+            m_TexCoord[1] = new Vector2(1.0f, 1.0f);
+
             m_Size = pTemplate.m_Size;
             m_ImageSize = pTemplate.m_ImageSize;
 
@@ -211,7 +215,7 @@ namespace SyraDex
             Vector4 uvRange = m_TextureMapping.m_UVRange;
 
             // Build the render data
-            if ( m_ImageDirty || m_SplineDirty || m_Flags.m_MetricsDirty == 0.0f )
+            if ( m_ImageDirty || m_SplineDirty || m_Flags.m_MetricsDirty != 0.0f )
             {
                 // With fewer than two points nothing is rebuilt, and any sprites built earlier are
                 // still submitted below.
