@@ -54,6 +54,20 @@ namespace SyraDex
 			m_TexCoord[0] = pTemplate.GetTexCoord0();
 			m_TexCoord[1] = pTemplate.GetTexCoord1();
 			m_WaveTimer = UnityEngine.Random.Range(0.0f, 90.0f);        
+			if (pTemplate.m_TextureMapping != null)
+			{
+				SetTextureInternal(pTemplate.m_TextureMapping);
+				m_TexCoord[0] = pTemplate.GetTexCoord0();
+				m_TexCoord[1] = pTemplate.GetTexCoord1();
+			}
+			m_SourceSize = pTemplate.m_SourceSize;
+			m_WaveScale = pTemplate.m_WaveScale;
+			m_WaveSpeed = pTemplate.m_WaveSpeed;
+			m_WaveFreq = pTemplate.m_WaveFreq;
+			m_StutterEnabled = pTemplate.m_StutterEnabled;
+			m_StutterRateMin = pTemplate.m_StutterRateMin;
+			m_StutterRateMax = pTemplate.m_StutterRateMax;
+			m_tileTexture = pTemplate.m_tileTexture;
 		}
 
 		public void SetTileTexture(bool tile)
