@@ -119,8 +119,8 @@ public class TextToTexture
             //space char?
             if (unicodeChar == 32 || unicodeChar == 160)
             {
-                // A space advances by the texture height, not by the glyph cell width.
-                xpos += (int)widthForEachGlyph;
+                // A space advances by the glyph cell width.
+                xpos += (int)heightOfTexturePerGlyph;
             }
             else
             {
@@ -158,7 +158,7 @@ public class TextToTexture
                 }
             }
 
-            index += 1;
+            index += charSize;
 
             // Kerning is added after every char, including spaces and chars with no entry.
             xpos += kerningPixels;
