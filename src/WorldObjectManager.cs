@@ -233,12 +233,12 @@ public class WorldObjectManager : Jet.Singleton<WorldObjectManager>
         stringBuilder.Append("\"Buildings\":[");
         for (int i = 0; i < m_AllBuildings.Count; ++i)
         {
+            bool written = false;
             if (m_AllBuildings[i].CanGoIntoSaveGame())
             {
-                // Buildings that refuse to be saved add nothing, but the comma below is still
-                // written. For example, with three buildings where only the last one saves, the
-                // output has two leading commas and is not valid JSON.
+                // Buildings that refuse to be saved add nothing, and no comma is written for them.
                 stringBuilder.Append(m_AllBuildings[i].Serialize());
+                written = true;
             }
             // Yields on every 100th index, starting at index 0, to spread the work across frames.
             if (i % 100 == 0)
@@ -246,10 +246,14 @@ public class WorldObjectManager : Jet.Singleton<WorldObjectManager>
                 yield return null;
             }
 
-            if (i < m_AllBuildings.Count - 1)
+            if (written)
             {
                 stringBuilder.Append(",");
             }
+        }
+        if (stringBuilder[stringBuilder.Length - 1] == ',')
+        {
+            stringBuilder.Length -= 1;
         }
         stringBuilder.Append("]");
 
@@ -268,9 +272,21 @@ public class WorldObjectManager : Jet.Singleton<WorldObjectManager>
         data = Jet.CompressedString.Decode(data);
         yield return null;
 
-        // A parse error throws inside the coroutine and m_Coroutine is never cleared, so IsBusy
-        // stays true.
-        JObject json = JObject.Parse(data);
+        // A parse error is logged and ends the load with m_Coroutine cleared.
+        JObject json = null;
+        try
+        {
+            json = JObject.Parse(data);
+        }
+        catch (Exception e)
+        {
+            Debug.LogError("Failed to parse world layout: " + e.Message);
+        }
+        if (json == null)
+        {
+            m_Coroutine = null;
+            yield break;
+        }
         yield return null;
 
         JToken buildingToken = json["Buildings"];
@@ -586,6 +602,7 @@ public class WorldObjectManager : Jet.Singleton<WorldObjectManager>
     {
         if(!b)
         {
+            m_AllBuildings.Remove(b);
             return;
         }
 
