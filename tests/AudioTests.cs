@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J35: the music and the sound effects the game plays through AudioManager, and the sound
+/// The music and the sound effects the game plays through AudioManager, and the sound
 /// setting.
 /// </summary>
 public class AudioTests : IslandSession

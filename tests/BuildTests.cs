@@ -420,8 +420,8 @@ public abstract class TouchPlay : GameStart
 }
 
 /// <summary>
-/// J7 (select a building and use its context buttons), J8 (build from the build menu), J9 (move
-/// or rotate a building) and J18 (remove a building, cancel a task), as a player who has done the
+/// Selecting a building and using its context buttons, building from the build menu, moving or
+/// rotating a building, and removing a building or cancelling a task, as a player who has done the
 /// tutorial.
 /// </summary>
 public class BuildTests : TouchPlay

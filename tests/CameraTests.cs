@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J6, camera control and world picking, as a player who has done the tutorial: a finger pans
+/// Camera control and world picking, as a player who has done the tutorial: a finger pans
 /// the island, the wheel zooms, a tap picks a building or a villager; the view stays within the
 /// island's bounds and touches that menus take do not reach the world.
 /// </summary>

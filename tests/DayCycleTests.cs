@@ -4,8 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J19 the day cycle, J20 replay, roll back and reset, J21 the season's end, J22 morale and people
-/// leaving. The day's game time runs at the profile's clock; PlayerProfile.FastForwardTime moves it
+/// The day cycle; replay, roll back and reset; the season's end; morale and people leaving. The day's game time runs at the profile's clock; PlayerProfile.FastForwardTime moves it
 /// on to nightfall.
 /// </summary>
 public class DayCycleTests : IslandPlay

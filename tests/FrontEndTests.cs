@@ -43,7 +43,7 @@ static class Svg
 }
 
 /// <summary>
-/// The boot (J1), the SVG main menu and level select (J3), the home and prototype islands (J4).
+/// The boot, the SVG main menu and level select, the home and prototype islands.
 /// </summary>
 public class FrontEndTests : GameStart
 {
@@ -52,7 +52,7 @@ public class FrontEndTests : GameStart
         return GameState() == "eIdle" && SceneManager.Instance().GetCurrentSceneController() is SceneControllerIslandBase island && island.IsFullyLoaded() && LoadingScreen.Instance().IsFullyHidden();
     }
 
-    // J1 -----------------------------------------------------------------------------------------
+    // The boot ------------------------------------------------------------------------------------
 
     [Fact]
     public void BootLoadsBundlesTablesProfileAndMenusThenTheFrontEnd()
@@ -163,7 +163,7 @@ public class FrontEndTests : GameStart
         Assert.True(LoadingScreen.Instance().IsFullyVisible());
     }
 
-    // J3 -----------------------------------------------------------------------------------------
+    // The SVG main menu and level select ----------------------------------------------------------
 
     /// <summary>
     /// Leaves the island through the SVG HUD's main menu button: the front end shows the main menu,
@@ -248,7 +248,7 @@ public class FrontEndTests : GameStart
         Assert.Equal(1234, PlayerProfile.Instance().GetCoins());
     }
 
-    // J4 -----------------------------------------------------------------------------------------
+    // The home and prototype islands --------------------------------------------------------------
 
     [Fact]
     public void HomeAndPrototypeIslandsAreSandboxesWithoutTheChallenge()

@@ -23,7 +23,7 @@ public abstract class ReturningPlayer : GameStart
 }
 
 /// <summary>
-/// The island HUD (J5): day, time, wallet, clock and compass, night, and the way back to the
+/// The island HUD: day, time, wallet, clock and compass, night, and the way back to the
 /// front end.
 /// </summary>
 public class HudTests : ReturningPlayer

@@ -289,7 +289,7 @@ public abstract class IslandPlay : GameStart
 }
 
 /// <summary>
-/// J15 quests and daily challenges at the campfire, J16 spending mettle to speed up or buy what is
+/// Quests and daily challenges at the campfire, and spending mettle to speed up or buy what is
 /// missing.
 /// </summary>
 public class QuestTests : IslandPlay

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J34, the island's rendering (a supporting job): the shadow map follows the buildings that
+/// The island's rendering (a supporting job): the shadow map follows the buildings that
 /// stand, the scenery runs without error.
 /// </summary>
 public class RenderTests : TouchPlay

@@ -7,8 +7,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Save and load (J25): the profile file and the layout files; and the rules of entering the
-/// island (J2) that rest on them.
+/// Save and load: the profile file and the layout files; and the rules of entering the island
+/// that rest on them.
 /// </summary>
 public class SaveTests : GameStart
 {
@@ -50,7 +50,7 @@ public class SaveTests : GameStart
         Host.Quit();
     }
 
-    // J25 ----------------------------------------------------------------------------------------
+    // Save and load -------------------------------------------------------------------------------
 
     [Fact]
     public void PuttingThePhoneAwaySavesTheProfileAndLayoutThatTheNextStartLoads()
@@ -132,7 +132,7 @@ public class SaveTests : GameStart
         RunUntil(() => File.Exists(LayoutPath(string.Empty)), 60);
     }
 
-    // J2 -----------------------------------------------------------------------------------------
+    // Entering the island -------------------------------------------------------------------------
 
     [Fact]
     public void SavedProgressOfAnotherLevelIsReplacedByANewChallenge()

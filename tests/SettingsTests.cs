@@ -11,7 +11,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Settings (J26), reminder notifications (J31), analytics (J32) and the debug menu (J33).
+/// Settings, reminder notifications, analytics and the debug menu.
 /// </summary>
 public class SettingsTests : ReturningPlayer
 {
@@ -60,7 +60,7 @@ public class SettingsTests : ReturningPlayer
         return settings.contentAnchor.transform.Find(path).gameObject;
     }
 
-    // J26 ----------------------------------------------------------------------------------------
+    // Settings ------------------------------------------------------------------------------------
 
     [Fact]
     public void SettingsSwitchSoundNotificationsAndLanguageAndKeepThemOnLeaving()
@@ -159,7 +159,7 @@ public class SettingsTests : ReturningPlayer
         Assert.Equal("0/15", season.starsText.text);
     }
 
-    // J31 ----------------------------------------------------------------------------------------
+    // Reminder notifications ----------------------------------------------------------------------
 
     [Fact]
     public void RemindersAreScheduledWhileTheGameIsAwayUnlessTurnedOff()
@@ -182,7 +182,7 @@ public class SettingsTests : ReturningPlayer
         Assert.DoesNotContain("scheduled", away);
     }
 
-    // J32 ----------------------------------------------------------------------------------------
+    // Analytics -----------------------------------------------------------------------------------
 
     [Fact]
     public void AnalyticsHearTheScreensTutorialStepsAndCollectedResources()
@@ -206,7 +206,7 @@ public class SettingsTests : ReturningPlayer
         Assert.Contains("FirebaseAnalytics event collect_resource (resource=Wood, amount=3, day=1, season=1)", collect);
     }
 
-    // J33 ----------------------------------------------------------------------------------------
+    // The debug menu ------------------------------------------------------------------------------
 
     /// <summary>
     /// Clicks the debug menu's buttons along path (category names, then an item's title; "CLOSE"

@@ -5,8 +5,7 @@ using UnityEngine.Purchasing;
 using Xunit;
 
 /// <summary>
-/// J27: the shop for premium currency ("Mettle"); J28: rewarded videos; J29: the daily reward
-/// crate.
+/// The shop for premium currency ("Mettle"), rewarded videos and the daily reward crate.
 /// </summary>
 public class ShopTests : IslandSession
 {

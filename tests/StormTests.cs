@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job J17: the storms of the day's weather row wear buildings down, and a repair mends them.
+/// The storms of the day's weather row wear buildings down, and a repair mends them.
 /// </summary>
 public class StormTests : TaskPlay
 {

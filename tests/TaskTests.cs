@@ -270,7 +270,7 @@ public abstract class TaskPlay : GameStart
 }
 
 /// <summary>
-/// Jobs J10 to J14: the task screen, harvesting, gathering, crafting and collecting, each from the
+/// The task screen, harvesting, gathering, crafting and collecting, each from the
 /// start of the program.
 /// </summary>
 public class TaskTests : TaskPlay

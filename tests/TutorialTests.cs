@@ -215,7 +215,7 @@ public abstract class IslandSession : GameStart
 }
 
 /// <summary>
-/// J30: the first-play rails and the one-off hints.
+/// The first-play rails and the one-off hints.
 /// </summary>
 public class TutorialTests : IslandSession
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J23: the villagers on the island, their card in the character menu, renaming.
+/// The villagers on the island, their card in the character menu, renaming.
 /// </summary>
 public class VillagerTests : IslandSession
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J24: the weather of each day (its presets, the trees and the water they move, and the storm
+/// The weather of each day (its presets, the trees and the water they move, and the storm
 /// cycle with its sounds) and the light of the time of day.
 /// </summary>
 public class WeatherTests : IslandSession
