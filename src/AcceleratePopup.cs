@@ -134,7 +134,7 @@ public class AcceleratePopup : MenuScreen
 		timeRemaining = DictionaryManager.GetPhraseFromDefultDictionary("MoraleBoostAction");
 
 		SceneControllerChallengeIsland island = SceneManager.Instance().GetCurrentSceneController() as SceneControllerChallengeIsland;
-		ChallengeProgressData CPData = (ChallengeProgressData)island.GetChallengeProgressData();
+		ChallengeProgressData CPData = island.GetChallengeProgressData();
 
 		// Price grows linearly with the challenge day: for example base 10 with modifier 0.5 on
 		// day 4 gives (int)(10 * 2) = 20.

@@ -113,7 +113,6 @@ public class AudioController : MonoBehaviour
 
     void BuildingSelected(object data)
     {
-        var test = data;
         Building b = (Building)data;
         string id = b.GetDatabaseID();
 
@@ -175,7 +174,7 @@ public class AudioController : MonoBehaviour
                     break;
             }
 
-        Debug.Log(test);
+        Debug.Log(data);
     }
 
     void BuildingDeselected(object data)

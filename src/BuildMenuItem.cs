@@ -30,7 +30,7 @@ public class BuildMenuItem : ScrollMenuItem
 			List<string> currentData = BuildMenu.Instance().GetCurrentCategoryData();
 
 			Singleton<WorldObjectManager>.Instance().SpawnBuilding
-				(((string)currentData[index]).ToString(), WorldUtils.GetTerrainPosUnderTouch(eventData.position));
+				(currentData[index], WorldUtils.GetTerrainPosUnderTouch(eventData.position));
 
 			BuildMenu.Instance().Close();
 

@@ -208,7 +208,7 @@ void OnDestroy()
 			}
 			else
 			{
-				m_OceanCamera = GroundCamera.GetInstance().gameObject.AddComponent<OceanCamera>() as OceanCamera;
+				m_OceanCamera = GroundCamera.GetInstance().gameObject.AddComponent<OceanCamera>();
 			}
 		}
 	}

@@ -282,7 +282,7 @@ public class Game : MonoBehaviour
                 }
             case GameState.eGameState_LoadProfile:
                 {
-                    ((SaveGame)PlayerProfile.Instance()).Load();
+                    PlayerProfile.Instance().Load();
 
                     PlayerProfile.Instance().AutoDetectLanguage();
 

@@ -102,7 +102,7 @@ public class ProgressBar : MenuLayerInWorldUI.IInWorldUIElement {
 	public void Animate(Vector2 svgWorldPos, float scaleMod, float pulse) {
 
 		m_Root.SetPos(svgWorldPos);
-		((GeNode)m_Root).SetScale(scaleMod);
+		m_Root.SetScale(scaleMod);
 
 		if (m_ToBeReleased)
 		{

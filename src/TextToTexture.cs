@@ -120,7 +120,7 @@ public class TextToTexture
             if (unicodeChar == 32 || unicodeChar == 160)
             {
                 // A space advances by the glyph cell width.
-                xpos += (int)heightOfTexturePerGlyph;
+                xpos += heightOfTexturePerGlyph;
             }
             else
             {
@@ -150,11 +150,11 @@ public class TextToTexture
                     Vector2 target1 = new Vector2(xpos + (heightOfTexturePerGlyph - pixelPaddingOnEachSide), ypos + estimatedHeight);
 
                     Copy(toTexture, fontTexture, target0, target1, p0, p1, fontColour,background,bgTile,colourIsMultiply);
-                    xpos += (int)heightOfTexturePerGlyph;
+                    xpos += heightOfTexturePerGlyph;
                 }
                 else
                 {
-                    xpos += (int)heightOfTexturePerGlyph;
+                    xpos += heightOfTexturePerGlyph;
                 }
             }
 

@@ -295,7 +295,7 @@ public class WorldObjectManager : Jet.Singleton<WorldObjectManager>
             JArray buildings = (JArray)buildingToken;
             for(int i = 0; i < buildings.Count; ++i)
             {
-                JToken jBuilding = (JToken)buildings[i];
+                JToken jBuilding = buildings[i];
                 this.LoadBuildingFromJSON(jBuilding);
                 // Yields after indices 0, 10, 20 and so on, spawning about ten buildings per
                 // frame.
