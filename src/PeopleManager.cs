@@ -254,7 +254,7 @@ public class PeopleManager : Singleton<PeopleManager> {
 		} else {
 			Unload();
 			// A full reset replaces everyone with 20 new people whose IDs start again from zero.
-			CreatePeople(20,false);
+			CreatePeople(GameConfig.MainGameConfig.MIN_NUM_OF_PEOPLE,false);
 		}
 	}
 
