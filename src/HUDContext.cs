@@ -205,9 +205,9 @@ public class FloatAwayText : MenuLayerInWorldUI.IInWorldUIElement
 
     public static void CreateFloatAwayText(string text, Vector3 position)
     {
-        FloatAwayText floatAwayResource = MenuLayerInWorldUI.GetInstance().CreateUIElement(typeof(FloatAwayText)) as FloatAwayText;
-        if (floatAwayResource != null)
-            floatAwayResource.Trigger(text, position);
+        FloatAwayText floatAwayText = MenuLayerInWorldUI.GetInstance().CreateUIElement(typeof(FloatAwayText)) as FloatAwayText;
+        if (floatAwayText != null)
+            floatAwayText.Trigger(text, position);
     }
 
     void Trigger(string text, Vector3 position)

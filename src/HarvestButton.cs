@@ -43,20 +43,20 @@ public class HarvestButton : MenuLayerInWorldUI.IInWorldUIElement
     
     public static HarvestButton CreateHarvestButton( string icon, Vector3 position, Building building, Texture2D image = null)
     {
-        HarvestButton healthBar = MenuLayerInWorldUI.GetInstance().CreateUIElement(typeof(HarvestButton)) as HarvestButton;
+        HarvestButton harvestButton = MenuLayerInWorldUI.GetInstance().CreateUIElement(typeof(HarvestButton)) as HarvestButton;
 
         if (image == null)
-            healthBar.SetIcon(icon);
+            harvestButton.SetIcon(icon);
         else
-            healthBar.SetIcon(image);
+            harvestButton.SetIcon(image);
 
         // Reset runs after the icon is set and clears any release state, so the button fades in
         // from zero.
-        healthBar.Reset();
-        healthBar.SetProperties(position);
-        healthBar.SetBuilding(building);
+        harvestButton.Reset();
+        harvestButton.SetProperties(position);
+        harvestButton.SetBuilding(building);
 
-        return healthBar;
+        return harvestButton;
     }
 
     public static void ReleaseHarvestButton(HarvestButton btn)
