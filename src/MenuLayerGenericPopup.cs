@@ -8,8 +8,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Popup with a title, a message and zero to three option buttons, driven by one static PopupData
-/// shared by every show request.
+/// Popup with a title, a message and zero to three option buttons, driven by the static PopupData
+/// of the request shown; queued requests keep their own data until their turn.
 /// </summary>
 public class MenuLayerGenericPopup : MenuLayerMessageBox
 {
