@@ -1013,11 +1013,11 @@ public class Building : MonoBehaviour
                     }
                     else
                     {
-                        // Repair progress drives HP directly, so HP rises from zero to max as the
-                        // task completes, regardless of the HP the building had when the repair
-                        // started.
+                        // The task's length is the missing share at m_RepairPerSecond, so HP
+                        // rises from the HP the building had when the repair started to max as
+                        // the task completes.
                         float ratio = m_RepairTask.GetCompletionRatio();
-                        m_HP = m_MaxHP * ratio;
+                        m_HP = m_MaxHP * (1.0f - (1.0f - ratio) * m_RepairTask.GetTotalTime() * GameSettingsDatabase.Instance().m_RepairPerSecond);
 
                         if (m_RepairTask.IsFinished())
                         {
@@ -1847,7 +1847,7 @@ public class Building : MonoBehaviour
 			m_BuildState == BuildState.eBuildState_Building || 
 			m_BuildState == BuildState.eBuildState_Upgrading )
         {
-            newAsset = GetDatabaseObjectProperty("UnderConstructionAsset", m_BuildTargetLevel).ToString();
+            newAsset = ( string )GetDatabaseObjectProperty("UnderConstructionAsset", m_BuildTargetLevel) ?? string.Empty;
             if (newAsset != null && newAsset.Length > 0)
             {
                 m_UsingUnderConstructionAsset = true;

@@ -72,7 +72,8 @@ public class HUD : MenuScreen
             string t = DictionaryManager.GetPhraseFromDefultDictionary("DaySummary");
             // The phrase is used as a format string, with the current day filling its first
             // placeholder.
-            buttonText.text = string.Format(t, sc.GetChallengeProgressData().GetCurrentDay());
+            if( sc.GetChallengeProgressData() != null )
+                buttonText.text = string.Format(t, sc.GetChallengeProgressData().GetCurrentDay());
         }
         
         lastNightMode = nightMode;
@@ -95,7 +96,7 @@ public class HUD : MenuScreen
             nightMode = sc.IsNightTime();
             endOfDayButton.SetActive(!summaryActive && sc.GetChallengeProgressData() != null && sc.GetChallengeProgressData().CanTransitionToNextDay());
             // The label is only reformatted when night mode differs from lastNightMode.
-            if( lastNightMode != nightMode )
+            if( lastNightMode != nightMode && sc.GetChallengeProgressData() != null )
             {
                 Text buttonText = endOfDayButton.GetComponentInChildren<Text>();
                 string t = DictionaryManager.GetPhraseFromDefultDictionary("DaySummary");

@@ -62,9 +62,8 @@ public class MenuLayerHUD : MenuLayerIslandBase
 
 			SVGText dayText = GetSVGResource().FindText("DaySummary");
 			string strMask = DictionaryManager.GetPhraseFromDefultDictionary("DaySummary");
-			// Assumes progress data is non-null here, although the button check above allows for
-			// null.
-			dayText.SetText(string.Format(strMask, CId.GetChallengeProgressData().GetCurrentDay()));
+			if (CId.GetChallengeProgressData() != null)
+				dayText.SetText(string.Format(strMask, CId.GetChallengeProgressData().GetCurrentDay()));
 		}
 
 		m_NightMode = bNight;
@@ -125,7 +124,7 @@ public class MenuLayerHUD : MenuLayerIslandBase
 
 		// The day summary text is refreshed only on the frame night mode differs from the stored
 		// flag.
-		if (CId != null && m_NightMode != bNight)
+		if (CId != null && m_NightMode != bNight && CId.GetChallengeProgressData() != null)
 		{
 			SVGText dayText = GetSVGResource().FindText("DaySummary");
 			string strMask = DictionaryManager.GetPhraseFromDefultDictionary("DaySummary");

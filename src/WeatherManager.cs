@@ -362,7 +362,8 @@ private WeatherManager()
     {
         m_RainDropsEnabled = false;
 
-        CameraWeatherEffects.GetInstance().Reset();
+        if (CameraWeatherEffects.GetInstance() != null)
+            CameraWeatherEffects.GetInstance().Reset();
     }
 
     private static WeatherManager s_Instance = null;

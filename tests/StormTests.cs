@@ -57,6 +57,9 @@ public class StormTests : TaskPlay
         ClickPopup("Yes");
         GameTask repair = Private<GameTask>(shelter, "m_RepairTask");
         Assert.Equal((int)((1f - hp / 100f) / 0.01f), repair.GetTotalTime());
+        // HP rises from where the storm left it, never from zero.
+        Host.Run(3);
+        Assert.InRange(shelter.GetHP(), hp, hp + 2f);
         Person repairer = repair.GetPeople().Single();
         float skill = repairer.GetSkillLevel("Building");
 
